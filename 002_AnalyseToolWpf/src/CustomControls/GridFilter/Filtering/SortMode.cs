@@ -1,0 +1,5 @@
+namespace AnalyseToolWpf.CustomControls.GridFilter.Filtering
+{
+    /// <summary>Rendezési irány.</summary>
+    public enum SortMode { None, Asc, Desc }
+}
