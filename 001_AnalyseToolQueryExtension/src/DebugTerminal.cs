@@ -29,7 +29,7 @@ namespace AnalyseToolQueryExtension
         public static void Sql(string message) => Log(TerminalLevel.Debug, "SQL", message, null);
         public static void Error(string message, Exception ex = null) => Log(TerminalLevel.Error, "General", message, ex);
 
-        public static void Log(TerminalLevel level, string category, string message, Exception ex)
+        public static void Log(TerminalLevel level, string category, string message, Exception ex = null)
         {
             // The level check runs before any formatting or forwarding, so disabled non-error
             // calls cost nothing. This relies on Error sorting above Debug and Info in

@@ -16,6 +16,8 @@ namespace AnalyseToolQueryExtension
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private CancellationToken GlobalToken;
+        private CancellationToken eb => GlobalToken;
+        private CancellationToken CancellationToken => GlobalToken;
 
         private readonly SemaphoreSlim _mesQueryLock;
         private readonly SemaphoreSlim _productAnalyseQueryLock;
@@ -138,51 +140,6 @@ namespace AnalyseToolQueryExtension
             finally
             {
                 _productAnalyseQueryLock.Release();
-            }
-        }
-
-        public async Task<UnitInfo> GetUnitInfo(string unitId)
-        {
-            var qry = QuerySelector.Get("DefaultQueries", "GoodUnitInfo", new()
-            {
-                { ":unitId", unitId }
-            }, throws: true);
-            var rtn = new UnitInfo() { Name = "UnitInfo query" };
-            try
-            {
-                return await ExecuteMesQuery(async (cmd) =>
-                {
-                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
-                    while (await reader.ReadAsync(GlobalToken))
-                    {
-                        rtn.UnitId = reader["UNIT_ID"].ToString();
-                        rtn.Material = reader["MATERIAL"].ToString();
-                        rtn.Sublot = reader["SUBLOT"].ToString();
-                        rtn.Originator = reader["ORIGINATOR"].ToString();
-                        rtn.Subset = reader["SUBSET"].ToString();
-                        rtn.Order = reader["JOB"].ToString();
-                        rtn.HostwareOrder = reader["JOB_PS"].ToString();
-                        rtn.UnitIdType = reader["ID_TYPE"].ToString();
-                        rtn.Equipment = reader["EQUIPMENT"].ToString();
-                        rtn.RunCount = reader.GetInt32(reader.GetOrdinal("RUN_COUNT"));
-                        rtn.SubRun = reader.GetInt32(reader.GetOrdinal("SUB_RUN"));
-                        rtn.HasDatalog = reader["HAS_DATALOG"].ToString();
-                        rtn.Created = reader.GetDateTime(reader.GetOrdinal("CREATED"));
-                        rtn.Updated = reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? null : reader.GetDateTime(reader.GetOrdinal("UPDATED"));
-                        rtn.DistributionCode = reader["DISTRIBUTION_CODE"].ToString();
-                        rtn.EnWip = int.Parse(reader["EN_WIP"].ToString());
-                        rtn.SetEndTime();
-                    }
-                    return rtn;
-
-                }, qry);
-            }
-            catch (Exception e)
-            {
-                DebugTerminal.Send(e.Message);
-                if (DebugTerminal.IgnoreThrow)
-                    return null;
-                throw;
             }
         }
 

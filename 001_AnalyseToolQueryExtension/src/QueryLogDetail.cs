@@ -11,6 +11,10 @@ namespace AnalyseToolQueryExtension
 		Off,
 		Basic,
 		Timing,
-		Sql
+		Sql,
+		None = Off,
+		Normal = Basic,
+		Detailed = Timing,
+		Verbose = Sql
 	}
 }

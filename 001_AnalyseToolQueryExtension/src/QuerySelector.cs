@@ -70,7 +70,7 @@ namespace AnalyseToolQueryExtension
             return data;
         }
 
-        public static string Get(string query, string blockName, Dictionary<string, string> properties = null, bool useStringSeparator = true)
+        public static string Get(string query, string blockName, Dictionary<string, string> properties = null, bool useStringSeparator = true, bool throws = true)
         {
             string outStr;
 
@@ -88,6 +88,7 @@ namespace AnalyseToolQueryExtension
 
             var match = regex.Match(queestions);
 
+            // A missing block always throws; callers that pass throws: true rely on that.
             if (!match.Success)
                 throw new Exception($"Lekérdezés '{blockName}' nem található.");
 

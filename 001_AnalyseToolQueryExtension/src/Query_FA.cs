@@ -1,5 +1,4 @@
 using AnalyseToolQueryExtension.Objects;
-using AnalyseToolQueryExtension.Traids;
 using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Collections.Generic;
@@ -235,97 +234,6 @@ namespace AnalyseToolQueryExtension
                         rtn.SetEndTime();
                         return flowBase;
                     }, flowQry);
-            }
-            catch (Exception e)
-            {
-                DebugTerminal.Send($"QueryException : {e.Message}");
-
-                if (DebugTerminal.IgnoreThrow)
-                    return null;
-
-                throw;
-            }
-        }
-
-        /// <summary>
-        /// Gets order inventory from MES.WIP.V_WIP_SUBSET_JOIN using sql query OrderInventory from file defaultQueries.xml.
-        /// </summary>
-        /// <param name="order">Order number</param>
-        /// <param name="settings">Custom Query settings</param>
-        /// <returns>new ArrayResult of type OrderInventoryUnit</returns>
-        public async Task<ArrayResult<OrderInventoryUnit>> GetOrderInventory(string order, QuerySettings settings = null)
-        {
-            string qry = QuerySelector.Get("DefaultQueries", 
-                    settings?.SecondPriority == true ? "OrderInventoryLimited" : "OrderInventory",
-                    new Dictionary<string, string>() {{ ":jobId", order }});
-
-            string safeOrder = order?.Replace("'", "''");
-            string custom = settings?.CustomWhere != null ? $"'{safeOrder}' {settings.CustomWhere}" : $"'{safeOrder}'";
-
-            int? qtyRes = await GetResultCount("WIP.V_WIP_SUBSET_JOIN", "JOB", $"{custom}");
-
-            ArrayResult<OrderInventoryUnit> rtn
-                = new ArrayResult<OrderInventoryUnit>() { Name = "OrderInventoryInfo query", InitialCount = qtyRes ?? 0 };
-
-            try
-            {
-                return await ExecuteMesQuery(async cmd =>
-                {
-                    using OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
-
-                    while (await reader.ReadAsync())
-                    {
-                        OrderInventoryUnit inventoryUnit = new OrderInventoryUnit();
-
-                        inventoryUnit.ProcessPlan = reader["PROCESS_PLAN"].ToString();
-                        inventoryUnit.Subset = reader["SUBSET"].ToString();
-                        inventoryUnit.SubsetType = reader["SUBSET_TYPE"].ToString();
-                        inventoryUnit.SubsetGroup = reader["SUBSET_GROUP"].ToString();
-                        inventoryUnit.SubsetNewGroup = reader["NEW_GROUP"].ToString();
-
-                        int inventoryStep;
-                        inventoryUnit.InventoryStepIndex = int.TryParse(reader["U_INVENTORY_STEP"].ToString(), out inventoryStep)
-                            ? inventoryStep
-                            : (int?)null;
-
-                        inventoryUnit.InventoryState = reader["SUBSET_STATE_SHORTTEXT"].ToString();
-                        inventoryUnit.InventoryStep = reader["PROCESS_STEP"].ToString();
-
-                        int qtyCheckIn;
-                        inventoryUnit.QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out qtyCheckIn)
-                            ? qtyCheckIn
-                            : (int?)null;
-
-                        inventoryUnit.QtyTotal = int.TryParse(reader["U_TOTAL_OUT"].ToString(), out int qtyTotal)
-                            ? qtyTotal
-                            : (int?)null;
-
-                        inventoryUnit.QtyInProduction = int.TryParse(reader["U_INVENTORY_ON_PROCESS"].ToString(), out int qtyInPro)
-                            ? qtyInPro
-                            : (int?)null;
-
-                        inventoryUnit.QtyOutOfProduction = int.TryParse(reader["U_OUTOFPRODUCTION"].ToString(), out int qtyOutOfPro)
-                            ? qtyOutOfPro
-                            : (int?)null;
-
-                        inventoryUnit.OutOfProdReason = reader["U_OOP_REASON"].ToString();
-
-                        int qtyAtInvent;
-                        inventoryUnit.QtyAtInventoryStep = int.TryParse(reader["U_INVENTORY_AWAITING"].ToString(), out qtyAtInvent)
-                            ? qtyAtInvent
-                            : (int?)null;
-
-                        inventoryUnit.ProductionArea = reader["PRODUCTION_AREA"].ToString();
-
-                        inventoryUnit.SetEndTime();
-
-                        rtn.Values.Add(inventoryUnit);
-                    }
-
-                    rtn.SetEndTime();
-                    rtn.AddQueryString(cmd.CommandText);
-                    return rtn;
-                }, qry);
             }
             catch (Exception e)
             {

@@ -88,6 +88,7 @@ namespace AnalyseToolQueryExtension.Objects
         Fail,
         Scrap,
         CheckIn,
+        Learning,
     }
 
 	/// <summary>
