@@ -2,11 +2,7 @@ using Xunit;
 
 namespace AnalyseToolQueryExtension.Tests;
 
-// DebugTerminal and QueryLogging are static: every test that touches them runs in this collection.
-[CollectionDefinition("static logging", DisableParallelization = true)]
-public class StaticLoggingCollection { }
-
-[Collection("static logging")]
+[Collection(StandIn.Collection)]
 public class LoggingTests : IDisposable
 {
     private readonly List<(TerminalLevel Level, string Category, string Message, Exception Ex)> _sink = new();
