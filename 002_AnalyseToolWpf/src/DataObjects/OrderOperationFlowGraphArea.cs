@@ -1,5 +1,5 @@
 using GraphX.Controls;
-using QuickGraph;
+using QuikGraph;
 
 namespace AnalyseToolWpf.DataObjects
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using GraphX.Controls;
-using QuickGraph;
+using QuikGraph;
 using AnalyseToolWpf.DataObjects;
 
 namespace AnalyseToolWpf.Services
