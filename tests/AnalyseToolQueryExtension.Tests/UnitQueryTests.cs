@@ -101,7 +101,7 @@ public class UnitQueryTests
         var infos = await _query.GetEvaTestInfoText("SN0002", "EOL-01", "2");
 
         Assert.Equal(new[] { "T010", "T020", "T030" }, steps.Values.Select(s => s.Id));
-        Assert.True(float.IsNaN(steps.Values[1].Value));
+        Assert.True(float.IsNaN(steps.Values[1].Value.Value));
         Assert.Equal((UnitResult.Pass, "BOOLEAN"), (steps.Values[1].Result, steps.Values[1].ValueType));
         Assert.Equal("Supply current out of limit", text.Value);
         Assert.Equal(new[] { "Current above the upper limit", "Backlight dim" }, infos.Values.Select(i => i.TextInfo));

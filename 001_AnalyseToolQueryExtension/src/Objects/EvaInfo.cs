@@ -32,7 +32,7 @@ namespace AnalyseToolQueryExtension.Objects
     }
 
     /// <summary>
-    /// One test step of a run. Missing numbers are NaN.
+    /// One test step of a run. The queries give NaN for a missing number.
     /// </summary>
     public class EvaTestRunInfo : QueryResult
     {
@@ -40,9 +40,9 @@ namespace AnalyseToolQueryExtension.Objects
         public string SubSequence { get; set; } = string.Empty;
         public string Id { get; set; } = string.Empty;
         public string Description { get; set; } = string.Empty;
-        public float Value { get; set; } = float.NaN;
-        public float MinValue { get; set; } = float.NaN;
-        public float MaxValue { get; set; } = float.NaN;
+        public float? Value { get; set; } = null;
+        public float? MinValue { get; set; } = null;
+        public float? MaxValue { get; set; } = null;
         public UnitResult Result { get; set; } = UnitResult.None;
         public string ValueType { get; set; } = string.Empty;
         public string Attribute { get; set; } = string.Empty;

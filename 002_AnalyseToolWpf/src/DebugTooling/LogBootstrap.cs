@@ -27,8 +27,8 @@ namespace AnalyseToolWpf.DebugTooling
         public static void Apply()
         {
             // 1) Directories (AnalyseTool)
-            string logDir = Path.Combine(ApplicationDirectories.AppDataFolder, "Logs");
-            string crashDir = Path.Combine(ApplicationDirectories.AppDataFolder, "Crash");
+            string logDir = Path.Combine(Workers.DirectoryInfo.AppDataFolder, "Logs");
+            string crashDir = Path.Combine(Workers.DirectoryInfo.AppDataFolder, "Crash");
 
             // 2) NEW logging: sinkek + kategóriák
             LogManager.Configure(cfg =>

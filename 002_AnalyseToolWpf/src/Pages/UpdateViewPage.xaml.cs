@@ -28,6 +28,5 @@ public partial class UpdateViewPage : UserControl
         updateWin.ShowDialog();
     }
 
-    private void CancelButton_OnClick(object sender, RoutedEventArgs e) {
-    }
+    private void CancelButton_OnClick(object sender, RoutedEventArgs e) => AnalyseToolWpf.Services.PopUpHelper.ClosePopUp();
 }

@@ -457,7 +457,19 @@ public class DataGridExportPopUpViewModel : ViewModelBase
     public delegate void SyntaxChangedHandler(IHighlightingDefinition? syntax);
     public event SyntaxChangedHandler? SyntaxChanged;
 
-    private void GeneratePreview()
+    /// <summary>
+    /// The whole export, every row, as Save and Copy write it: the text of a text format, or the
+    /// table of Excel.
+    /// </summary>
+    public (string Text, DataTable Table) Export()
+    {
+        GeneratePreview(int.MaxValue);
+        var export = (PreviewText, GridView?.Table);
+        GeneratePreview();
+        return export;
+    }
+
+    private void GeneratePreview(int rowLimit = 10)
     {
         // Cleared first so that every early return leaves an empty preview.
         PreviewText = string.Empty;
@@ -477,8 +489,8 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                     var cols = MakeUnique(ColumnNames.Select(x => x.GetName).ToList());
                     foreach (var t in cols) test.Columns.Add(t, typeof(string));
 
-                    // Never more than ten rows: 25 rows give 10, 3 give 3.
-                    var dataRange = Values?.GetRange(0, Values.Count > 10 ? 10 : Values.Count);
+                    // Never more than rowLimit rows: with ten, 25 rows give 10 and 3 give 3.
+                    var dataRange = Values?.GetRange(0, Math.Min(rowLimit, Values.Count));
                     if (dataRange == null) return;
 
                     foreach (var item in dataRange)
@@ -502,7 +514,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                 // The header line is written only when that option is checked.
                 if (ColumnNameChecked) previewText += string.Join(SplitChar, ColumnNames ?? []) + Environment.NewLine;
 
-                for (var i = 0; i < 10; i++)
+                for (var i = 0; i < rowLimit; i++)
                 {
                     if (i >= Values.Count) break;
 
@@ -519,7 +531,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                 {
                     // The JsonObject indexer replaces existing keys, so repeated column names keep
                     // only the last value.
-                    for (var i = 0; i < Math.Min(10, Values.Count); i++)
+                    for (var i = 0; i < Math.Min(rowLimit, Values.Count); i++)
                     {
                         var obj = new JsonObject();
                         for (var j = 0; j < ColumnNames.Count; j++)
@@ -552,7 +564,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                 // With no rows, the header and separator lines remain as the preview.
                 if (Values is not { Count: > 0 }) return;
 
-                var range = Values.GetRange(0, Values.Count > 10 ? 10 : Values.Count);
+                var range = Values.GetRange(0, Math.Min(rowLimit, Values.Count));
 
                 Func<List<string>, List<string>> mapper = x =>
                     x.Select(y => y.Replace("_", "\\_"))
@@ -568,7 +580,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
             {
                 if (ColumnNames is { Count: 0 } || Values is not { Count: > 0 }) return;
 
-                var range = Values.GetRange(0, Values.Count > 10 ? 10 : Values.Count);
+                var range = Values.GetRange(0, Math.Min(rowLimit, Values.Count));
 
                 // Each row becomes a "row" element with one child per cell, named after the column
                 // at the same index. Blank cells are written as the text NULL.

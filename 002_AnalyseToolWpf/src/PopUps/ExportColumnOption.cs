@@ -44,6 +44,16 @@ namespace AnalyseToolWpf.PopUps
             Changeable = changeable;
         }
         /// <summary>
+        /// A column of the export itself, shown or not.
+        /// </summary>
+        public ExportColumnOption(string targetName, int? targetIndex = null, Type targetType = null, bool viewable = true)
+        {
+            TargetName = targetName;
+            TargetIndex = targetIndex ?? TargetIndex;
+            Type = targetType;
+            Viewable = viewable;
+        }
+        /// <summary>
         /// TargetName stays empty here, so without RenameTo the output name is empty.
         /// </summary>
         public ExportColumnOption(int targetIndex, string renameTo = null, Type type = null, bool changeable = true)

@@ -1,5 +1,4 @@
 using AnalyseToolWpf.DataObjects;
-using AnalyseToolWpf.Helper;
 using AnalyseToolWpf.Pages.ListSearchPage;
 using AnalyseToolWpf.Pages.MainPage;
 using AnalyseToolWpf.Pages.OrderSearchPage;

@@ -8,9 +8,9 @@ namespace AnalyseToolWpf.Services
         private readonly Action<object?> _execute;
         private readonly Func<object?, bool>? _canExecute;
 
-        public RelayCommand(Action<object?> execute, Func<object?, bool>? canExecute = null)
+        public RelayCommand(Action<object?> action, Func<object?, bool>? canExecute = null)
         {
-            _execute = execute;
+            _execute = action;
             _canExecute = canExecute;
         }
 

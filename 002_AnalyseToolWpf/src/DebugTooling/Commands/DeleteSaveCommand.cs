@@ -1,4 +1,3 @@
-using AnalyseToolQueryExtension.Core;
 
 namespace AnalyseToolWpf.DebugTooling.Commands
 {

@@ -18,7 +18,7 @@ namespace AnalyseToolWpf.DebugTooling.Commands
                 return CommandResult.Continue;
             }
 
-            DebugOptions.Toggle(args[0], defaultValue: false);
+            DebugOptions.Toggle(args[0], defaultIfMissing: false);
             // Reads the value back from the store to show what it now holds.
             Console.WriteLine(args[0] + " = " + DebugOptions.GetString(args[0], ""));
             return CommandResult.Continue;

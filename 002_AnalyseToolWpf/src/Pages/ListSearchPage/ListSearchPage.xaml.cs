@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using AnalyseToolQueryExtension;
 using AnalyseToolWpf.DataObjects;
-using AnalyseToolWpf.Pages.TraceSearchPage;
 using MaterialDesignThemes.Wpf;
 
 namespace AnalyseToolWpf.Pages.ListSearchPage

@@ -370,7 +370,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage
             {
                 // Casts directly, so this throws if the first page is ever not an OrderListPage
                 // with its view model.
-                await ((OrderListPageViewModel)((OrderListPage)_pages[0]).DataContext).ReloadPageBySearchBar(model.Order, model.IsOnline ? AnalyseToolQueryExtension.Objects.QueryLocator.Online : AnalyseToolQueryExtension.Objects.QueryLocator.Offline, Controls.GridHeaderFilters.Filtering.Core.Enums.TextMatchMode.Equals);
+                await ((OrderListPageViewModel)((OrderListPage)_pages[0]).DataContext).ReloadPageBySearchBar(model.Order, model.IsOnline ? AnalyseToolQueryExtension.Objects.QueryLocator.Online : AnalyseToolQueryExtension.Objects.QueryLocator.History, Controls.GridHeaderFilters.Filtering.Core.Enums.TextMatchMode.Equals);
             }
             else
             {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SessionManager;
 using Material.Icons;
-using AnalyseToolWpf.Utilities;
 using AnalyseToolWpf.Controls;
 using AnalyseToolWpf.Services;
 using System.Diagnostics;

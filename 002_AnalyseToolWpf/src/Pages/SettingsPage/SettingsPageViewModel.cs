@@ -5,8 +5,6 @@ using AnalyseToolWpf.Logging;
 using AnalyseToolWpf.Pages.SettingsPage.PopUp;
 using AnalyseToolWpf.PopUps;
 using AnalyseToolWpf.Services;
-using AnalyseToolWpf.Utils;
-using AnalyseToolWpf.Windows;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json.Linq;
@@ -24,7 +22,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Xamarin.Forms.Internals;
 using Colors = System.Windows.Media.Colors;
 
 namespace AnalyseToolWpf.Pages.SettingsPage;
@@ -485,7 +482,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
     /// The index of the language package whose id matches the saved language. When nothing matches,
     /// IndexOf yields -1.
     /// </summary>
-    public int? LanguageIndex => Languages.IndexOf(x =>  x.Meta.LanguageId == Settings.Get["Application"]?["Language"]?.ToObject<string>());
+    public int? LanguageIndex => Array.FindIndex(Languages, x =>  x.Meta.LanguageId == Settings.Get["Application"]?["Language"]?.ToObject<string>());
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)] 
     private bool _searchUpdateLoading;

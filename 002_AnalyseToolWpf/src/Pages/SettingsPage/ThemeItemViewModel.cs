@@ -7,9 +7,7 @@ using AnalyseToolWpf.Workers;
 using AnalyseToolWpf.Controls;
 using AnalyseToolWpf.DataObjects;
 using AnalyseToolWpf.PopUps;
-using AnalyseToolWpf.PopUps.PromptBox;
 using AnalyseToolWpf.Pages.OrderSearchPage;
-using AnalyseToolWpf.PopUps.VersionSelectorPopUp;
 using CodingSeb.Localization;
 using MaterialDesignThemes.Wpf;
 

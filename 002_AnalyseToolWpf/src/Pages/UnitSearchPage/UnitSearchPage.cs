@@ -2,10 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MdXaml;
 using Microsoft.Web.WebView2.Core;
-using LocalizationJsonLoader;
-using ExtractExtension.CSVExtractor;
-using AnalyseToolWpf.Valvonia;
-using AnalyseToolWpf.Wpf.Localization;
 using System.Windows.Threading;
 using MaterialDesignThemes.Wpf;
 

@@ -11,7 +11,6 @@ using AnalyseToolQueryExtension;
 using AnalyseToolQueryExtension.Objects;
 using AnalyseToolWpf.DataObjects;
 using AnalyseToolWpf.Logging;
-using AnalyseToolWpf.MainPage;
 using AnalyseToolWpf.Pages.OrderSearchPage;
 using AnalyseToolWpf.Pages.UnitSearchPage.PopUp;
 using AnalyseToolWpf.PopUps;

@@ -1,12 +1,7 @@
 using AnalyseToolQueryExtension;
 using AnalyseToolQueryExtension.Objects;
-using AnalyseToolWpf.Models.ViewModel.Orders;
-using AnalyseToolWpf.Models.ViewModel.ProcessFlows;
-using AnalyseToolWpf.Models.ViewModel.ProcessFlows.PostConditions;
 using AnalyseToolWpf.Pages.OrderSearchPage.PopUp;
 using AnalyseToolWpf.Services;
-using AnalyseToolWpf.Services.RequestHandlers;
-using AnalyseToolWpf.UserControls.ExceptionDetailsForm;
 using MdXaml;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,7 +2,6 @@ using AnalyseToolQueryExtension.Objects;
 using AnalyseToolWpf.ViewModels;
 using System.Windows.Controls;
 using System.Windows;
-using AnalyseToolWpf.Windows;
 using AnalyseToolWpf.Services;
 
 namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages;

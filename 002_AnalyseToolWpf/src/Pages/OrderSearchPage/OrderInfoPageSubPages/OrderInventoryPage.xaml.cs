@@ -1,11 +1,9 @@
 using AnalyseToolWpf.ViewModels;
-using AnalyseToolWpf.Windows;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using AnalyseToolWpf.Services;
-using AnalyseToolWpf.ViewModels.ObjectViewModels;
 
 
 namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages;

@@ -2,7 +2,6 @@ using AnalyseToolQueryExtension;
 using AnalyseToolQueryExtension.Objects;
 using AnalyseToolWpf.DataObjects;
 using AnalyseToolWpf.Services;
-using AnalyseToolWpf.Windows;
 using GraphX.Common.Enums;
 using GraphX.Controls;
 using GraphX.Controls.Models;

@@ -16,7 +16,6 @@ using AnalyseToolWpf.DataObjects;
 using AnalyseToolWpf.Logging;
 using AnalyseToolWpf.PopUps;
 using AnalyseToolWpf.Services;
-using AnalyseToolWpf.Windows;
 
 namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp;
 

@@ -82,13 +82,13 @@ public class ProdAnaPopUpViewModel : ViewModelBase
 
             var query = new Query(_cts.Token);
             
-            var prodAnaInfo = await query.GetPassProdAna(unitId, index);
+            var prodAnaInfo = (await query.GetProductAnalyseAllInfo(unitId))?.Values.Skip(index).Take(1).ToList();
 
             // Only the first record is shown. With no records, the previous ProdAnaInfo and title
             // stay unchanged.
-            if (prodAnaInfo != null && prodAnaInfo.ListProdAna.Count > 0)
+            if (prodAnaInfo != null && prodAnaInfo.Count > 0)
             {
-                ProdAnaInfo = new ProdAnaInfoViewModel(prodAnaInfo.ListProdAna[0]);
+                ProdAnaInfo = new ProdAnaInfoViewModel(prodAnaInfo[0]);
                 SelectedUnitIdText = ProdAnaInfo.UnitId;
             }
             

@@ -259,7 +259,8 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Behaviors {
 
                 // column.Header is passed while it still holds the original header content.
                 GridHeaderFilter header = new GridHeaderFilter(filterSet, key, column.Header, columnFilter, 
-                    useFilter, useSort, GetThreeStateSort(column), sortMemberPath, layoutMode, buttonsVisibility);
+                    useFilter, useSort, GetThreeStateSort(column), sortMemberPath, layoutMode, buttonsVisibility,
+                    BindingOperations.GetBindingBase(column, DataGridColumn.HeaderProperty), column.Header);
 
                 SetHeaderVm(column, header);
 

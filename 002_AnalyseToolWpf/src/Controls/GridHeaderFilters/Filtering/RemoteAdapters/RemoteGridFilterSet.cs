@@ -240,8 +240,8 @@ public sealed class RemoteGridFilterSet : ViewModelBase, IGridFilterSet, IDefaul
         {
             Column = dbOrderBy,
             OrderType = _activeOrder == OrderType.Ascending
-                ? QueryOrderType.Ascending
-                : QueryOrderType.Descending
+                ? QueryOrderType.Asc
+                : QueryOrderType.Desc
         };
     }
 

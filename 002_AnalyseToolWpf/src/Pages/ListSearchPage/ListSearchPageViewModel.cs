@@ -1,15 +1,25 @@
-using ICSharpCode.AvalonEdit.Folding;
+using AnalyseToolQueryExtension;
+using AnalyseToolWpf.Controls.GridHeaderFilters.Filtering;
+using AnalyseToolWpf.Logging;
+using AnalyseToolWpf.PopUps;
+using AnalyseToolWpf.Services;
+using AnalyseToolWpf.ViewModels;
 using MaterialDesignThemes.Wpf;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 
-namespace AnalyseToolWpf.Pages;
+namespace AnalyseToolWpf.Pages.ListSearchPage;
 /// <summary>
 /// View model for column visibility in the lot list. Each switch is independent and starts true, so
 /// a fresh instance shows every column until one is set to false.
 /// </summary>
-public class ListViewModel : INotifyPropertyChanged {
+public class ListSearchPageViewModel : INotifyPropertyChanged {
     private bool _showIndex = true;
     public bool ShowIndex {
         get => _showIndex;
@@ -228,6 +238,130 @@ public class ListViewModel : INotifyPropertyChanged {
     /// <summary>
     /// Raised on the thread that performs the set; nothing here moves it to the UI thread.
     /// </summary>
+    #region Search
+
+    /// <summary>The units found, in the order of the list.</summary>
+    public ObservableCollection<UnitInfoViewModel> Items { get; } = new();
+
+    public DataGridFilterSet<UnitInfoViewModel> RowsFilterSet { get; } = new();
+
+    private string _listText = string.Empty;
+    /// <summary>The unit ids, one a line.</summary>
+    public string ListText {
+        get => _listText;
+        set {
+            _listText = value;
+            OnPropertyChanged(nameof(ListText));
+        }
+    }
+
+    private bool _isBusy;
+    public bool IsBusy {
+        get => _isBusy;
+        set {
+            _isBusy = value;
+            OnPropertyChanged(nameof(IsBusy));
+            PagesHost.GetPage("ListSearch")!.IsWorkingOn = value;
+        }
+    }
+
+    private string _progressText = string.Empty;
+    /// <summary>"found / all", e.g. "3 / 10".</summary>
+    public string ProgressText {
+        get => _progressText;
+        set {
+            _progressText = value;
+            OnPropertyChanged(nameof(ProgressText));
+        }
+    }
+
+    public ICommand SearchCommand { get; }
+    public ICommand StopSearchCommand { get; }
+    public ICommand ClearListCommand { get; }
+    public ICommand PasteListCommand { get; }
+    public ICommand CopyListCommand { get; }
+    public ICommand ImportListCommand { get; }
+    public ICommand ExportCommand { get; }
+    public ICommand RowDoubleClickCommand { get; }
+
+    private CancellationTokenSource _cts = new();
+
+    public ListSearchPageViewModel() {
+        RowsFilterSet.RegisterText("ID", x => x.UnitId);
+        RowsFilterSet.RegisterText("DESCRIPTION", x => x.Description);
+        RowsFilterSet.RegisterText("TYPE", x => x.UnitIdType);
+        RowsFilterSet.RegisterText("MATERIAL", x => x.Material);
+        RowsFilterSet.RegisterText("CARRIER", x => x.Carrier);
+        RowsFilterSet.RegisterText("ORDER", x => x.Order);
+        RowsFilterSet.RegisterText("LOCK", x => x.Lock);
+        RowsFilterSet.RegisterText("WIP_STATION", x => x.WipStation);
+        RowsFilterSet.RegisterText("WIP_RESULT", x => x.WipResult);
+        RowsFilterSet.RegisterText("EVA_STATION", x => x.EvaStation);
+        RowsFilterSet.RegisterText("EVA_RESULT", x => x.EvaResult);
+        RowsFilterSet.RegisterText("FIRST_FAIL", x => x.FirstFail);
+        RowsFilterSet.RegisterText("LAST_FAIL", x => x.LastFail);
+
+        SearchCommand = new RelayCommand(_ => Search(ParseUnitIds(ListText)), _ => !IsBusy);
+        StopSearchCommand = new RelayCommand(_ => _cts.Cancel());
+        ClearListCommand = new RelayCommand(_ => ListText = string.Empty);
+        PasteListCommand = new RelayCommand(_ => ListText = Clipboard.GetText());
+        CopyListCommand = new RelayCommand(_ => Clipboard.SetText(ListText ?? string.Empty));
+        ImportListCommand = new RelayCommand(_ => {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Text Files (*.txt)|*.txt|All Files (*.*)|*.*" };
+            if (dialog.ShowDialog() == true) ListText = File.ReadAllText(dialog.FileName);
+        });
+        ExportCommand = new RelayCommand(grid => {
+            if (grid is not DataGrid dataGrid) return;
+            PopUpHelper.ShowPopUp(new InternalPopUpArgs {
+                Title = "Tömeges lekérdezés Exportálása",
+                VerticalContentAlignment = VerticalAlignment.Stretch,
+                HorizontalContentAlignment = HorizontalAlignment.Stretch,
+                Content = new DataGridExportPopUp("AT2_LIST_UNITINFO", dataGrid)
+            });
+        });
+        RowDoubleClickCommand = new RelayCommand(row => {
+            if (row is UnitInfoViewModel unit) UnitSearchPage.UnitSearchPageHelper.GoToPageAndSearch(unit.UnitId);
+        });
+    }
+
+    /// <summary>
+    /// The ids of a pasted or typed list: every line that is not blank, trimmed, in order. A
+    /// repeated id is searched again.
+    /// </summary>
+    public static string[] ParseUnitIds(string text)
+        => (text ?? string.Empty).Split('\n').Where(id => !string.IsNullOrWhiteSpace(id)).Select(id => id.Trim()).ToArray();
+
+    /// <summary>
+    /// Looks the units up one after the other; Stop ends the run and keeps the units found so far.
+    /// </summary>
+    private async void Search(string[] unitIds) {
+        _cts.Cancel();
+        _cts = new CancellationTokenSource();
+        var query = new Query(_cts.Token);
+        Items.Clear();
+        RowsFilterSet.ClearAllFilters();
+        IsBusy = true;
+        ((RelayCommand)SearchCommand).RaiseCanExecuteChanged();
+        try {
+            for (int i = 0; i < unitIds.Length; i++) {
+                ProgressText = $"{i} / {unitIds.Length}";
+                var unitInfo = await query.GetUnitInfo(unitIds[i]);
+                _cts.Token.ThrowIfCancellationRequested();
+                Items.Add(new UnitInfoViewModel(unitInfo) { ObjectIndex = i + 1 });
+            }
+            ProgressText = $"{unitIds.Length} / {unitIds.Length}";
+        }
+        catch (Exception e) {
+            LogManager.For("App").Error("ListSearch", e.Message, e);
+        }
+        finally {
+            IsBusy = false;
+            ((RelayCommand)SearchCommand).RaiseCanExecuteChanged();
+        }
+    }
+
+    #endregion
+
     public event PropertyChangedEventHandler? PropertyChanged;
     /// <summary>
     /// Passes the given name on to listeners. Every caller supplies nameof, so the name always

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using AnalyseToolWpf.DataObjects;
 using AnalyseToolWpf.Services;
 
-namespace AnalyseToolWpf.Pages
+namespace AnalyseToolWpf.Pages.MainPage
 {
     /// <summary>
     /// Interaction logic for MainPage.xaml
@@ -20,14 +20,6 @@ namespace AnalyseToolWpf.Pages
         /// this is still -1.
         /// </summary>
         private int _lastPage = -1;
-        
-        public enum PageSelectorType
-        {
-            InternalPages = 0,
-            AppPages = 1,
-            PluginPages = 2,
-            None = 3,
-        }
 
         public MainPage()
         {
@@ -172,5 +164,13 @@ namespace AnalyseToolWpf.Pages
                 System.Runtime.GCLargeObjectHeapCompactionMode.CompactOnce;
             GC.Collect();
         }
+    }
+
+    public enum PageSelectorType
+    {
+        InternalPages = 0,
+        AppPages = 1,
+        PluginPages = 2,
+        None = 3,
     }
 }

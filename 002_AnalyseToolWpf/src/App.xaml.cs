@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace AnalyseToolWpf;
+
+public partial class App : Application
+{
+}
