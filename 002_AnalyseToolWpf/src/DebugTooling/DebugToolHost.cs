@@ -22,6 +22,7 @@ namespace AnalyseToolWpf.DebugTooling
             // With "-start" the UI launches directly and the prompt is skipped.
             if (args.Any(a => a.Equals("-start", StringComparison.OrdinalIgnoreCase)))
             {
+                LogBootstrap.Apply();
                 startUi?.Invoke();
                 return;
             }

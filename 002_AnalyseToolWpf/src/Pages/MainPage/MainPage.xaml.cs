@@ -131,6 +131,7 @@ namespace AnalyseToolWpf.Pages.MainPage
             viewType = PagesHost.GetPage(index).PageView; 
 
             PagesHost.GetPage(index).Selected = true;
+            PagesHost.GetPage(index).SelectedInvoke();
 
             // A null argument keeps the page's existing PageTag instead of overwriting it.
             if (args != null)
