@@ -76,8 +76,8 @@ namespace AnalyseToolWpf.DebugTooling.Commands
             SafeConsole.WriteLine("Log.MinLevel  = " + DebugOptions.GetString("Log.MinLevel", "Info"));
             SafeConsole.WriteLine("Log.Console   = " + DebugOptions.GetBool("Log.Console", false));
             SafeConsole.WriteLine("Log.File      = " + DebugOptions.GetBool("Log.File", true));
-            SafeConsole.WriteLine("Log.Ui        = " + DebugOptions.GetBool("Log.Ui", true));
-            SafeConsole.WriteLine("Log.Api       = " + DebugOptions.GetBool("Log.Api", true));
+            SafeConsole.WriteLine("Log.Ui        = " + DebugOptions.GetBool("Log.Ui", false));
+            SafeConsole.WriteLine("Log.Api       = " + DebugOptions.GetBool("Log.Api", false));
         }
 
         private static void SetBool(string key, bool val, string label)
