@@ -141,6 +141,10 @@ namespace AnalyseToolQueryExtension
                 }
 
                 unitInfo.CarrierUnitInfo = await GetCarrierSubUnitInfo(unitId);
+                if (unitInfo.CarrierUnitInfo != null)
+                {
+                    unitInfo.CurrentCarrierUnitInfos = (await GetCarrierSubUnitsInfo(unitInfo.CarrierUnitInfo.CarrierId, unitInfo.CarrierUnitInfo.CarrierIdType))?.Values;
+                }
 
                 unitInfo.ProductAnalyzeInfo = (await GetProductAnalyseInfo(unitId)).Values;
 

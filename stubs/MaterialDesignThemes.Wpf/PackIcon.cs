@@ -46,10 +46,10 @@ namespace MaterialDesignThemes.Wpf
     /// <summary>The icons the app shows, named as in Material Design Icons.</summary>
     public enum PackIconKind
     {
-        Alert, ArrowCollapseVertical, ArrowLeft, ArrowLeftCircle, ArrowRightCircle, Asterisk, Camera, CartOutline,
+        Alert, ArrowCollapseVertical, ArrowLeft, ArrowLeftCircle, ArrowRight, ArrowRightCircle, Asterisk, Camera, CartOutline,
         CheckCircle, CheckboxMarkedCircle, Chip, Circle, CircleOutline, CloseCircle, Cog, ContentCopy,
         ContentPaste, DataMatrix, DatabaseArrowUp, DatabaseSync, DeathStarVariant, Delete, DesktopClassic,
-        Email, Export, Eye, EyeCheck, FileExport, FileImport, HelpCircle, Import, Information, Magnify, MicrosoftTeams,
+        Email, Export, Eye, EyeCheck, FileExport, FileImport, HelpCircle, History, Import, Information, Magnify, MicrosoftTeams,
         PackageVariant, Printer3dNozzle, Refresh, Reload, RobotIndustrial, ScissorsCutting, ScrewMachineFlatTop,
         SelectPlace, StickerText, Stop, Stove, Submarine, TextSearch, Tools, ToyBrick, WebBox,
     }

@@ -36,6 +36,9 @@ public class UnitQueryTests
         Assert.All(unit.EvaInfo, e => Assert.Null(e.FailRuns));
 
         Assert.Equal(("TRAY-01", "1", false), (unit.CarrierUnitInfo.CarrierId, unit.CarrierUnitInfo.Position, unit.CarrierUnitInfo.IsDeleted));
+        // The units now and once on its carrier: SN0006 has been taken off.
+        Assert.Equal(new[] { ("SN0001", false), ("SN0005", false), ("SN0006", true) },
+            unit.CurrentCarrierUnitInfos.Select(c => (c.UnitId, c.IsDeleted)));
         Assert.Empty(unit.ProductAnalyzeInfo);
     }
 
@@ -57,6 +60,7 @@ public class UnitQueryTests
         Assert.Equal(new DateTime(2026, 11, 20, 9, 30, 0), unit.ProductAnalyzeInfo[0].AnalyzeDate);
         Assert.Null(unit.ProductAnalyzeInfo[1].AnalyzeDate);
         Assert.Equal("", unit.CarrierUnitInfo.CarrierId);
+        Assert.Empty(unit.CurrentCarrierUnitInfos);
     }
 
     [Fact]

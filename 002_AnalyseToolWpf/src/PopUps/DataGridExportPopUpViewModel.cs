@@ -585,7 +585,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                 // Each row becomes a "row" element with one child per cell, named after the column
                 // at the same index. Blank cells are written as the text NULL.
                 var mapped = range.Select(x => new XElement("row",
-                    x.Select((y, i) => new XElement(string.IsNullOrWhiteSpace(ColumnNames[i].ToString()) ? $"COL[{i}]" : ColumnNames[i].ToString() ?? string.Empty,
+                    x.Select((y, i) => new XElement(string.IsNullOrWhiteSpace(ColumnNames[i].ToString()) ? $"COL_{i}" : ColumnNames[i].ToString() ?? string.Empty,
                         string.IsNullOrWhiteSpace(y) ? "NULL" : y)))
                 ).ToList();
 

@@ -12,7 +12,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
             Order = testAttribute.Sequence;
             Description = testAttribute.Description;
             FlowResult = testAttribute.Result;
-            Name = testAttribute.Name;
+            Name = testAttribute.GroupName;
             GroupDescription = testAttribute.GroupDescription;
         }
 
