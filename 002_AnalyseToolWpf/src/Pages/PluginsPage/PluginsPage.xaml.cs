@@ -25,17 +25,18 @@ namespace AnalyseToolWpf.Pages.PluginsPage
 
         private void EmailBtn_OnClick(object sender, RoutedEventArgs e)
         {
-            // With the .NET Framework default of shell execute, a mailto target opens in the
-            // default mail client.
+            // Through the shell (not the default on .NET), a mailto target opens in the default
+            // mail client.
             System.Diagnostics.Process proc = new System.Diagnostics.Process();
             proc.StartInfo.FileName = "mailto:tool.support@contact.example";
+            proc.StartInfo.UseShellExecute = true;
             proc.Start();
         }
 
         private void TeamsBtn_OnClick(object sender, RoutedEventArgs e)
         {
             // The chat link is opened by whatever handler the shell has for https links.
-            System.Diagnostics.Process.Start("https://teams.microsoft.com/v2/l/chat/0/0?users=tool.support@contact.example");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://teams.microsoft.com/v2/l/chat/0/0?users=tool.support@contact.example") { UseShellExecute = true });
         }
     }
 }
