@@ -30,6 +30,7 @@ public partial class OrderInventoryPage : UserControl
 		{
 			if (this.InventoryDataGrid.SelectedItem is OrderInventoryUnitViewModel unit)
 			{
+				(this.DataContext as OrderInventoryPageViewModel)?.DoubleClickCommand.Execute(unit);
 			}
 		}
 	}

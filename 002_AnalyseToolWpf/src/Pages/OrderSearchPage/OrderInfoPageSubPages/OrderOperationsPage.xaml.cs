@@ -123,7 +123,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
         /// <summary>
         /// Exports the graph as an image.
         /// </summary>
-        private void ExportGraph()
+        private void ExportGraph(object sender, RoutedEventArgs e)
         {
             gg_Area.ExportAsImageDialog(ImageType.PNG, false, 96, 100);
         }
