@@ -136,6 +136,9 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage
             if (argContext.PageIndex >= _pages.Count)
                 argContext.PageIndex = _pages.Count - 1;
 
+            // A page opened by a tag gets its first Loaded only after this; counting it as loaded
+            // keeps InitContext from switching back to the list.
+            _isLoaded = true;
             SelectedIndex = argContext.PageIndex;
 
             // A blank SrcTag only switches the view; otherwise an exact match search runs with no

@@ -262,6 +262,7 @@ public class OrderInventoryPageViewModel : ViewModelBase
         if (string.IsNullOrEmpty(_order))
         {
             LoadingBar = false;
+            OrderInfoPageHelper.SetPageProgressIndicator(false);
             return;
         }
         

@@ -129,7 +129,7 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Editors
                 // Reversed bounds are swapped, so 10 March to 1 March filters 1 March to 10 March.
                 if (from.HasValue && to.HasValue && to.Value < from.Value)
                 {
-                    (from, to) = (to, from);
+                    (from, to) = (BuildFrom(ToDate, ToTime), BuildTo(FromDate, FromTime));
                 }
 
                 AppliedFrom = from;
