@@ -1,17 +1,32 @@
 // Stand-in for CodingSeb.Localization: Loc keeps the texts of every loaded language and returns
-// the text of an id in the current (or a given) language, falling back to the default text.
+// the text of an id in the current (or a given) language, falling back to the default text. A change
+// of CurrentLanguage is told through PropertyChanged, so bindings on it compute their texts again.
 using System.Collections.Generic;
+using System.ComponentModel;
 using CodingSeb.Localization.Loaders;
 
 namespace CodingSeb.Localization
 {
-    public class Loc
+    public class Loc : INotifyPropertyChanged
     {
         private readonly Dictionary<string, Dictionary<string, string>> _texts = new();
 
         public static Loc Instance { get; } = new Loc();
 
-        public string CurrentLanguage { get; set; } = "en";
+        private string _currentLanguage = "en";
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string CurrentLanguage
+        {
+            get => _currentLanguage;
+            set
+            {
+                if (_currentLanguage == value) return;
+                _currentLanguage = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentLanguage)));
+            }
+        }
 
         public static string Tr(string textId, string defaultText = null, string languageId = null)
         {

@@ -50,6 +50,7 @@ namespace MaterialDesignThemes.Wpf
             popup.AppendChild(border);
             root.AppendChild(toggle);
             root.AppendChild(popup);
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(PopupBox), new FrameworkPropertyMetadata(typeof(PopupBox)));
             TemplateProperty.OverrideMetadata(typeof(PopupBox), new FrameworkPropertyMetadata(new ControlTemplate(typeof(PopupBox)) { VisualTree = root }));
         }
 

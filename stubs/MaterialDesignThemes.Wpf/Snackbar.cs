@@ -1,5 +1,5 @@
 // Stand-in for MaterialDesignThemes.Wpf: SnackbarMessageQueue queues messages and a Snackbar bound
-// to it shows them in turn, each for its duration.
+// to it shows them in turn, each for its duration, on its Background inside its Padding.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -117,6 +117,17 @@ namespace MaterialDesignThemes.Wpf
         public static readonly DependencyProperty MessageQueueProperty = DependencyProperty.Register(
             nameof(MessageQueue), typeof(SnackbarMessageQueue), typeof(Snackbar),
             new PropertyMetadata(null, (d, e) => (e.NewValue as SnackbarMessageQueue)?.Attach((Snackbar)d)));
+
+        /// <summary>Draws the Background behind the content, inside the Padding.</summary>
+        static Snackbar()
+        {
+            var border = new FrameworkElementFactory(typeof(Border));
+            border.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
+            border.SetValue(Border.PaddingProperty, new TemplateBindingExtension(PaddingProperty));
+            border.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(Snackbar), new FrameworkPropertyMetadata(typeof(Snackbar)));
+            TemplateProperty.OverrideMetadata(typeof(Snackbar), new FrameworkPropertyMetadata(new ControlTemplate(typeof(Snackbar)) { VisualTree = border }));
+        }
 
         public Snackbar() => Visibility = Visibility.Collapsed;
 
