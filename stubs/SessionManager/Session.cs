@@ -3,8 +3,9 @@
 // that the setting ANALYSETOOL_SESSION_CATALOGUE names:
 //   { "versions": [ { "id": 1, "name": "...", "version": "2.30.0.0", "released": 1, "snapshot": 0,
 //                     "releasedDate": "2026-11-02", "hasMd": 1, "hasDw": 1, "shortDesc": "...",
-//                     "markdown": "# Release notes ..." } ] }
-// Without a catalogue there are no versions and no session token.
+//                     "markdown": "# Release notes ...", "file": "/path/to/AnalyseTool.exe" } ] }
+// "file" is the path of a local file that stands for the version's download: DownloadVersionAsync
+// copies it. Without a catalogue there are no versions and no session token.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +53,7 @@ namespace SessionManager
         public int HasDw { get; set; }
         public string ShortDesc { get; set; }
         internal string Markdown { get; set; }
+        internal string DownloadFile { get; set; }
     }
 
     public class VersionsResult
@@ -103,6 +105,18 @@ namespace SessionManager
         public Task<string> GetVersionMarkdownAsync(int versionId)
             => Task.FromResult(Catalogue()?.FirstOrDefault(v => v.Id == versionId)?.Markdown);
 
+        /// <summary>
+        /// Writes the version's download file to targetPath (a copy of the file the catalogue
+        /// names). False when the version has no file.
+        /// </summary>
+        public async Task<bool> DownloadVersionAsync(int versionId, string targetPath)
+        {
+            var file = Catalogue()?.FirstOrDefault(v => v.Id == versionId)?.DownloadFile;
+            if (file == null) return false;
+            await Task.Run(() => File.Copy(file, targetPath, true));
+            return true;
+        }
+
         private List<VersionInfo> Catalogue()
         {
             var path = Environment.GetEnvironmentVariable(Setting);
@@ -118,6 +132,7 @@ namespace SessionManager
                 {
                     var info = v.Deserialize<VersionInfo>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
                     info.Markdown = v.TryGetProperty("markdown", out var md) ? md.GetString() : null;
+                    info.DownloadFile = v.TryGetProperty("file", out var file) ? file.GetString() : null;
                     return info;
                 }).ToList();
             }
