@@ -6,7 +6,7 @@ namespace AnalyseToolWpf.Tests;
 
 /// <summary>
 /// What the update window does with the chosen version: its file, as the catalogue names it, is
-/// fetched into the Update folder; a version without a file ends in the text the window shows.
+/// fetched into the update folder; a version without a file ends in the text the window shows.
 /// </summary>
 public class UpdateManagerTests
 {

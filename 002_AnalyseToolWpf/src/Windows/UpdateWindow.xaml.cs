@@ -8,7 +8,7 @@ namespace AnalyseToolWpf;
 
 /// <summary>
 /// Shows the version chosen for the update, with its release notes, as the session server's
-/// catalogue gives them, then fetches its file into the Update folder, starts it and shuts this app
+/// catalogue gives them, then fetches its file into the update folder, starts it and shuts this app
 /// down. When there is no file or the fetch fails, the window says so and nothing is started.
 /// </summary>
 public partial class UpdateWindow : Window

@@ -7,11 +7,11 @@ namespace AnalyseToolWpf.Workers;
 
 /// <summary>
 /// Fetches the file of the version chosen for the update through the session into the app's
-/// Update folder (%AppData%\AnalyseTool\Update).
+/// update folder (%AppData%\AnalyseTool\UpdateTemp, DirectoryInfo.AppUpdateDirectory).
 /// </summary>
 public class UpdateManager
 {
-    public static string UpdateDirectory => Path.Combine(DirectoryInfo.AppDataFolder, "Update");
+    public static string UpdateDirectory => Path.Combine(DirectoryInfo.AppDataFolder, DirectoryInfo.AppUpdateDirectory);
 
     /// <summary>
     /// Asks the session (the app's is SessionHelper.GetSession) for the version's file and returns
