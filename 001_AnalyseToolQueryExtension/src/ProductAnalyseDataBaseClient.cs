@@ -94,9 +94,9 @@ namespace AnalyseToolQueryExtension
                     DebugTerminal.Log(TerminalLevel.Warn, "ProductAnalyse", "Connection lost. Trying to reconnect...");
                     await Connect();
                     DebugTerminal.Log(TerminalLevel.Warn, "ProductAnalyse", "Reconnected");
-                    // After a failed Connect this returns the unopened connection rather than
-                    // null, because Connect swallows its exception.
-                    return _connection;
+                    // Connect swallows its exception, so a failed Connect leaves an unopened
+                    // connection; that one is not handed out, the caller gets null.
+                    return _connection?.State == ConnectionState.Open ? _connection : null;
                 }
                 else
                 {
@@ -113,7 +113,7 @@ namespace AnalyseToolQueryExtension
                     await Disconnect();
                     await Connect();
                     DebugTerminal.Log(TerminalLevel.Warn, "ProductAnalyse", "Reconnected");
-                    return _connection;
+                    return _connection?.State == ConnectionState.Open ? _connection : null;
                 }
             }
 

@@ -106,7 +106,7 @@ namespace AnalyseToolQueryExtension
 
                         if (string.IsNullOrWhiteSpace(description2.Value))
                         {
-                            description2 = await GetWipMaterialName(mamaInfo.Material);
+                            description2 = await GetWipMaterialName(unitInfo.ActualWipInfo.Material);
                         }
 
                         unitInfo.Description = $"(WIP) {description2.Value} | (MAMA) {description.Value}";

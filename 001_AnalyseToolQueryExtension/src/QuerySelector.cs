@@ -62,7 +62,7 @@ namespace AnalyseToolQueryExtension
                     (
                         ps =>
                         {
-                            data = data.Replace(ps, useStringSeparator ? $"'{properties[ps]?.Replace("'", "''")}'" : properties[ps]);
+                            data = data?.Replace(ps, useStringSeparator ? $"'{properties[ps]?.Replace("'", "''")}'" : properties[ps]);
                         }
                     );
             }
@@ -86,7 +86,7 @@ namespace AnalyseToolQueryExtension
 
             var regex = new Regex(pattern, RegexOptions.IgnoreCase);
 
-            var match = regex.Match(queestions);
+            var match = regex.Match(queestions ?? string.Empty);
 
             // A missing block always throws; callers that pass throws: true rely on that.
             if (!match.Success)

@@ -22,8 +22,14 @@ namespace AnalyseToolQueryExtension
         {
             try
             {
-                await MesDataBaseClient.Connect();
-                await ProductAnalyseDataBaseClient.Connect();
+                try
+                {
+                    await MesDataBaseClient.Connect();
+                }
+                finally
+                {
+                    await ProductAnalyseDataBaseClient.Connect();
+                }
             }
             catch (Exception ex)
             {
@@ -51,7 +57,7 @@ namespace AnalyseToolQueryExtension
             }
         }
 
-        public async void DisconnectAll()
+        public async Task DisconnectAll()
         {
             try
             {

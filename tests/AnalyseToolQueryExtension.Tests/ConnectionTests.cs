@@ -78,6 +78,26 @@ public class ConnectionTests
     }
 
     [Fact]
+    public async Task ConnectAllConnectsProductAnalyseWhenMesFails()
+    {
+        var setting = Environment.GetEnvironmentVariable("ANALYSETOOL_MES_PG");
+        await ProductAnalyseDataBaseClient.Disconnect();
+        Environment.SetEnvironmentVariable("ANALYSETOOL_MES_PG", null);
+        try
+        {
+            await new QueryTerminal().ConnectAll();
+
+            Assert.Null(await MesDataBaseClient.GetConnection(rawConnection: true));
+            Assert.Equal(System.Data.ConnectionState.Open, (await ProductAnalyseDataBaseClient.GetConnection(rawConnection: true))?.State);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ANALYSETOOL_MES_PG", setting);
+            await new QueryTerminal().ConnectAll();
+        }
+    }
+
+    [Fact]
     public async Task ServerErrorsAreNullWhileIgnoreThrowIsOnAndThrownOtherwise()
     {
         var query = new Query();
@@ -102,7 +122,7 @@ public class ConnectionTests
     {
         var e = Assert.Throws<Exception>(() => QuerySelector.Get("DefaultQueries", "NoSuchBlock"));
         Assert.Contains("NoSuchBlock", e.Message);
-        Assert.Throws<ArgumentNullException>(() => QuerySelector.Get("NoSuchFile", "WipInfo"));
+        Assert.Throws<Exception>(() => QuerySelector.Get("NoSuchFile", "WipInfo"));
         // Block names match as a prefix: the shorter name stands first, so each gets its own block
         Assert.DoesNotContain("IS_HISTORY", QuerySelector.Get("DefaultQueries", "OrderInfo"));
         Assert.DoesNotContain("OFFSET", QuerySelector.Get("DefaultQueries", "OrderInventoryInfo"));

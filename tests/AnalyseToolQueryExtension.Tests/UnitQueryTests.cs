@@ -1,4 +1,5 @@
 using AnalyseToolQueryExtension.Objects;
+using Npgsql;
 using Xunit;
 
 namespace AnalyseToolQueryExtension.Tests;
@@ -40,6 +41,33 @@ public class UnitQueryTests
         Assert.Equal(new[] { ("SN0001", false), ("SN0005", false), ("SN0006", true) },
             unit.CurrentCarrierUnitInfos.Select(c => (c.UnitId, c.IsDeleted)));
         Assert.Empty(unit.ProductAnalyzeInfo);
+    }
+
+    [Fact]
+    public async Task UnitInWipAndMamaNamesEachPartByItsOwnMaterial()
+    {
+        // A unit of J0950 (M-100300, which has no ProductAnalyse name) whose MAMA record has M-100200
+        await Mes("INSERT INTO wip.unit (UNIT_ID, UNIT_ID_TYPE, JOB, SUBSET_ID, PROCESS_STEP_ID, QTY_CHECKIN, QTY_FAIL, QTY_YIELD, QTY_LOSS, CREATED, UPDATED, IN_HISTORY) " +
+                  "VALUES ('SN0099', 'SERIAL_NUMBER', 'J0950', 'S1', 20, 0, 0, 1, 0, '2026-07-10 08:00:00', '2026-07-10 09:00:00', 'N');" +
+                  "INSERT INTO mama.unit VALUES ('SN0099', 'SERIAL_NUMBER', 'M-100200', NULL, '2026-07-10 09:00:00')");
+        try
+        {
+            var unit = await _query.GetUnitInfo("SN0099");
+
+            Assert.Equal("(WIP) M-100300 | (MAMA) M-100200", unit.Material);
+            Assert.Equal("(WIP) SM-3 sensor module | (MAMA) ECU-200 vezérlőegység", unit.Description);
+        }
+        finally
+        {
+            await Mes("DELETE FROM wip.unit WHERE UNIT_ID = 'SN0099'; DELETE FROM mama.unit WHERE UNIT_ID = 'SN0099'");
+        }
+    }
+
+    private static async Task Mes(string sql)
+    {
+        await using var connection = new NpgsqlConnection(Environment.GetEnvironmentVariable("ANALYSETOOL_MES_PG"));
+        await connection.OpenAsync();
+        await new NpgsqlCommand(sql, connection).ExecuteNonQueryAsync();
     }
 
     [Fact]
