@@ -96,8 +96,9 @@ public partial class ListSearchPage : UserControl
     }
 
     /// <summary>
-    /// Runs as async void, so every failure, including cancellation from the query, lands in the
-    /// catch below and ends the run quietly with whatever rows were already added. The finally
+    /// Runs as async void, so every failure lands in the catches below and ends the run with
+    /// whatever rows were already added: a stop (cancellation from the query) quietly, any other
+    /// failure with a notice. The finally
     /// always restores the input box, buttons and progress widgets and raises IsWorkingOn false.
     /// </summary>
     private async void LoadUnitList(string[] unitIds)
@@ -144,8 +145,12 @@ public partial class ListSearchPage : UserControl
                 
             }
         }
-        catch (Exception)
+        catch (OperationCanceledException)
         {
+        }
+        catch (Exception ex)
+        {
+            StaticSettings.InvokeSnackBar("Hiba a lekérdezés közben : " + ex.Message);
         }
         finally
         {
@@ -163,10 +168,15 @@ public partial class ListSearchPage : UserControl
 
     private async void SearchInData(string srcText)
     {
-        // Filtering runs on a worker thread, and grid changes go back through the Dispatcher.
-        // Matching is a case-insensitive substring test on UnitId; a blank filter lists all items.
-        await Task.Run(() =>
+        // Filtering is handed to a worker thread, which passes it back through the Dispatcher: the
+        // lists are read and the grid refilled on the UI thread, where the list load changes them,
+        // and only while the filter box still holds this text, so an older filter never overwrites
+        // a newer one. Matching is a case-insensitive substring test on UnitId; a blank filter
+        // lists all items.
+        await Task.Run(() => Dispatcher.Invoke(() =>
         {
+            if (srcText != SearchInDataGridTextBox.Text) return;
+
             ListedItems.Clear();
             // ListedItems is reassigned rather than filled in place, so a reader holding the old
             // list sees it emptied by the Clear above.
@@ -175,12 +185,13 @@ public partial class ListSearchPage : UserControl
                 ? AllItems.ToList()
                 : AllItems.FindAll(x => x.UnitId.ToUpper().Contains(srcText.ToUpper())).ToList();
 
-            Dispatcher.Invoke(() => ListReturnDataGrid.Items.Clear());
-            Dispatcher.Invoke(() => ListedItems.ForEach(x => ListReturnDataGrid.Items.Add(x)));
-            
-            // Raises IsWorkingOn false from the worker thread, not the UI thread.
-            IsWorkingOn?.Invoke(this, false);
-        });
+            ListReturnDataGrid.Items.Clear();
+            ListedItems.ForEach(x => ListReturnDataGrid.Items.Add(x));
+
+            // Raises IsWorkingOn false only while no list load runs (the load disables the buttons
+            // panel until it ends), so a filter does not report a running load as finished.
+            if (SearchBoxButtonsPanel.IsEnabled) IsWorkingOn?.Invoke(this, false);
+        }));
     }
 
     private void ImportListButton_OnClick(object sender, RoutedEventArgs e)
@@ -284,12 +295,11 @@ public partial class ListSearchPage : UserControl
         });
     }
 
-    private async void StopSearchButton_OnClick(object sender, RoutedEventArgs e)
+    private void StopSearchButton_OnClick(object sender, RoutedEventArgs e)
     {
-        // Cancel first, then swap in a new source after a short delay; a search started within
-        // those 100 ms still receives the cancelled token and stops at once.
+        // Cancel first, then swap in a new source at once, so a search started right after the
+        // stop gets a fresh, uncancelled token.
         this._cts.Cancel();
-        await Task.Delay(100);
         this._cts = new CancellationTokenSource();
     }
 }

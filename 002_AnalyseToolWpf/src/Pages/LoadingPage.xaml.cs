@@ -85,7 +85,8 @@ namespace AnalyseToolWpf.Pages
             // start the program twice.
             MsgCopyToDesktop.Click += async (sender, args) =>
             {
-                var appPath = Assembly.GetExecutingAssembly().Location;
+                // The running program file (the exe), not the assembly, which is a library on .NET.
+                var appPath = Environment.ProcessPath!;
                 var desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
                 // The copy runs on a worker thread to keep the notice responsive and replaces any

@@ -32,6 +32,7 @@ namespace AnalyseToolWpf.Pages
             Process process = new Process();
             // Configure the process using the StartInfo properties.
             process.StartInfo.FileName = "mailto:support.contact@analysetool.example";
+            process.StartInfo.UseShellExecute = true;
             process.Start();
         }
 
@@ -39,7 +40,7 @@ namespace AnalyseToolWpf.Pages
         {
             // The URL opens through the shell in the default browser or its registered handler, as
             // a chat with the support address.
-            Process.Start("https://teams.microsoft.com/v2/l/chat/0/0?users=support.contact@analysetool.example");
+            Process.Start(new ProcessStartInfo("https://teams.microsoft.com/v2/l/chat/0/0?users=support.contact@analysetool.example") { UseShellExecute = true });
         }
     }
 }

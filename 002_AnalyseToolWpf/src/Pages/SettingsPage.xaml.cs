@@ -97,20 +97,27 @@ namespace AnalyseToolWpf.Pages
                     assemblyInfoList;
 
                 // Fills the database details at load without changing the state icons. Those
-                // change only on a manual check.
+                // change only on a manual check. A null connection (database unreachable) leaves
+                // the details empty, as the check buttons do.
                 var mesConnection = await MesDataBaseClient.GetConnection();
-                MesDbName.Text = mesConnection.DatabaseName??"N/A";
-                MesConnectionId.Text = "ID : "+mesConnection.ConnectionId;
-                MesServerVersion.Text = mesConnection.ServerVersion;
-                MesDataSource.Text = $"[{mesConnection.HostName}] {mesConnection.DataSource}";
+                if (mesConnection != null)
+                {
+                    MesDbName.Text = mesConnection.DatabaseName??"N/A";
+                    MesConnectionId.Text = "ID : "+mesConnection.ConnectionId;
+                    MesServerVersion.Text = mesConnection.ServerVersion;
+                    MesDataSource.Text = $"[{mesConnection.HostName}] {mesConnection.DataSource}";
+                }
 
                 var paConnection = await ProductAnalyseDataBaseClient.GetConnection();
                 
-                PaDbName.Text = paConnection.Database;
-                PaConnectionId.Text = "ID : " + paConnection.ClientConnectionId;
-                PaServerVersion.Text = paConnection.ServerVersion;
-                PaDataSource.Text =  paConnection.DataSource;
-                PaWorkStation.Text = paConnection.WorkstationId;
+                if (paConnection != null)
+                {
+                    PaDbName.Text = paConnection.Database;
+                    PaConnectionId.Text = "ID : " + paConnection.ClientConnectionId;
+                    PaServerVersion.Text = paConnection.ServerVersion;
+                    PaDataSource.Text =  paConnection.DataSource;
+                    PaWorkStation.Text = paConnection.WorkstationId;
+                }
 
                 AppDbName.Text = "ALLETO-NET";
                 AppTokenId.Text = "ID : " + StaticSettings.CurrentSession.Token;
@@ -596,14 +603,18 @@ namespace AnalyseToolWpf.Pages
 
                         Console.WriteLine(args.EventType);
                     };
-                    // Disposal, for example when "N/A" is chosen, clears the stored port and baud.
-                    // This way the next start does not try to reopen it.
+                    // Disposal when "N/A" is chosen clears the stored port and baud. This way the
+                    // next start does not try to reopen it. Closing the port for a reopen keeps
+                    // them.
                     StaticSettings.SerialPort.Disposed += (o, args) =>
                     {
                         StaticSettings.SerialPort = null;
-                        StaticSettings.SettingsManager.AppSettings.ComPort = null;
-                        StaticSettings.SettingsManager.AppSettings.PortBaud = null;
-                        StaticSettings.SettingsManager.SaveSettings();
+                        if (Dispatcher.Invoke(() => PortsComboBox.SelectedIndex) == 0)
+                        {
+                            StaticSettings.SettingsManager.AppSettings.ComPort = null;
+                            StaticSettings.SettingsManager.AppSettings.PortBaud = null;
+                            StaticSettings.SettingsManager.SaveSettings();
+                        }
                         Dispatcher.Invoke(() =>
                         {
                             PortStateIcon.Kind = PackIconKind.HelpCircle;
@@ -704,7 +715,7 @@ namespace AnalyseToolWpf.Pages
                     // collapsed.
                     if (vers is null) return;
                     
-                    DebugTerminal.Send("Session", $"Versions : {vers.Versions.Count}");
+                    DebugTerminal.Send("Session", $"Versions : {vers.Versions?.Count}");
                     
                     if (vers.Versions is not { Count: > 0 }) return; 
                     
@@ -807,9 +818,11 @@ namespace AnalyseToolWpf.Pages
 
         private void EmailBtn_OnClick(object sender, RoutedEventArgs e)
         {
-            // Opens the default mail client through the mailto scheme.
+            // Opens the default mail client through the mailto scheme, which needs the shell
+            // (UseShellExecute is false by default on .NET).
             System.Diagnostics.Process process = new System.Diagnostics.Process();
             process.StartInfo.FileName = "mailto:support@analysetool.example";
+            process.StartInfo.UseShellExecute = true;
             process.Start();
         }
     }

@@ -178,6 +178,8 @@ namespace AnalyseToolWpf.Workers
             // Applies the stored theme to the running application through MaterialDesign's palette
             // helper.
             paletteHelper.SetTheme(AppSettings.Theme.GetTheme());
+            // Raised here too: the one in the constructor fires before anyone can subscribe.
+            SettingsLoadedEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void SaveSettings()
@@ -247,11 +249,11 @@ namespace AnalyseToolWpf.Workers
         private static PluginSettingsDescendant MapToPluginSettingsProperty(XElement descendant)
         {
             var name = descendant.Name.LocalName;
-            var value = descendant.Value;
+            var value = string.Concat(descendant.Nodes().OfType<XText>().Select(text => text.Value));
             var props = descendant.Attributes()?.Select(attr => new PluginSettingsAttribute(attr.Name.LocalName, attr.Value)).ToList();
             var desc = descendant.Elements()?.Select(element => MapToPluginSettingsProperty(element)).ToList();
-            // Value is the concatenated text of all descendants, so a parent with children carries
-            // their text as well.
+            // Value is the element's own text only; the children's text stays with the children,
+            // so a save writes each text once.
             return new(name, value, props, desc);
         }
 

@@ -333,11 +333,13 @@ public class ListSearchPageViewModel : INotifyPropertyChanged {
 
     /// <summary>
     /// Looks the units up one after the other; Stop ends the run and keeps the units found so far.
+    /// A new search (also one started from another page) ends the running one, which then leaves
+    /// the list and the busy state to it.
     /// </summary>
     private async void Search(string[] unitIds) {
         _cts.Cancel();
-        _cts = new CancellationTokenSource();
-        var query = new Query(_cts.Token);
+        var cts = _cts = new CancellationTokenSource();
+        var query = new Query(cts.Token);
         Items.Clear();
         RowsFilterSet.ClearAllFilters();
         IsBusy = true;
@@ -346,7 +348,7 @@ public class ListSearchPageViewModel : INotifyPropertyChanged {
             for (int i = 0; i < unitIds.Length; i++) {
                 ProgressText = $"{i} / {unitIds.Length}";
                 var unitInfo = await query.GetUnitInfo(unitIds[i]);
-                _cts.Token.ThrowIfCancellationRequested();
+                cts.Token.ThrowIfCancellationRequested();
                 Items.Add(new UnitInfoViewModel(unitInfo) { ObjectIndex = i + 1 });
             }
             ProgressText = $"{unitIds.Length} / {unitIds.Length}";
@@ -355,8 +357,10 @@ public class ListSearchPageViewModel : INotifyPropertyChanged {
             LogManager.For("App").Error("ListSearch", e.Message, e);
         }
         finally {
-            IsBusy = false;
-            ((RelayCommand)SearchCommand).RaiseCanExecuteChanged();
+            if (cts == _cts) {
+                IsBusy = false;
+                ((RelayCommand)SearchCommand).RaiseCanExecuteChanged();
+            }
         }
     }
 

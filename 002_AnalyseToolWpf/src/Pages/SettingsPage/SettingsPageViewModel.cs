@@ -82,7 +82,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     
                     if (vers != null)
                     {
-                        LogManager.For("App").Info("Session", $"Versions count : {vers.Versions.Count}");
+                        LogManager.For("App").Info("Session", $"Versions count : {vers.Versions?.Count}");
                         
                         if (vers.Versions is { Count: > 0 })
                         {
@@ -156,9 +156,10 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
         {
             if (arg is not string connectionName) return;
 
-            // While the flag is set, the CanExecute predicate reports false and the bound buttons
+            // While a check runs, the CanExecute predicate reports false and the bound buttons
             // stay disabled.
-            _dbArgsChecking = true;
+            _dbArgsChecking++;
+            ((RelayCommand)CheckConnection).RaiseCanExecuteChanged();
 
             switch (connectionName)
             {
@@ -178,8 +179,8 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     
                         OracleConnection? con = await global::AnalyseToolQueryExtension.MesDataBaseClient.GetConnection();
 
-                        // A null connection is shown as a failure with a red close icon. Only a
-                        // thrown exception is logged.
+                        // A null connection is shown as a failure with a red close icon, and so is a
+                        // thrown exception, which is logged as well.
                         if (con != null)
                         {
                             MesDbArgs.DataBase = con.DatabaseName;
@@ -200,6 +201,9 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     catch (Exception e)
                     {
                         LogManager.For("App").Error("Mes", e.Message, e);
+                        MesDbArgs.Foreground = new SolidColorBrush(Colors.Red);
+                        MesDbArgs.Icon = PackIconKind.CloseCircle;
+                        MesDbArgs.IsBusy = false;
                     }
                     break;
 
@@ -236,6 +240,9 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     catch (Exception e)
                     {
                         LogManager.For("App").Error("ProductAnalyse", e.Message, e);
+                        PaDbArgs.Foreground = new SolidColorBrush(Colors.Red);
+                        PaDbArgs.Icon = PackIconKind.CloseCircle;
+                        PaDbArgs.IsBusy = false;
                     }
                     
                     break;
@@ -248,8 +255,8 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                         AppDbArgs.Clear();
                         AppDbArgs.IsBusy = true;
 
-                        // The inner catch also marks the session check as failed on screen, unlike
-                        // the database cases, which only log.
+                        // The inner catch also marks the session check as failed on screen, as the
+                        // database cases' catches do.
                         try
                         {
                             await Task.Delay(500);
@@ -288,17 +295,15 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     break;
             }
 
-            _dbArgsChecking = false;
-        }, _ => !_dbArgsChecking);
+            _dbArgsChecking--;
+            ((RelayCommand)CheckConnection).RaiseCanExecuteChanged();
+        }, _ => _dbArgsChecking == 0);
         
         // All three checks are started here without waiting for each other. Each one gives up the
         // thread at its first await, so they run side by side and each fills its own args object.
         CheckConnection.Execute("MES");
         CheckConnection.Execute("PA");
         CheckConnection.Execute("APP");
-        // Clears the busy flag set by the calls above, so the command stays usable once the
-        // constructor returns.
-        _dbArgsChecking = false;
         
         // Saved schemas are read once here from the "CodeShemaCollection" key under "Application".
         // A missing key or section leaves tmp null, and the list then starts empty rather than
@@ -417,7 +422,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                     
                     if (vers != null)
                     {
-                        LogManager.For("App").Info("Session", $"Versions count : {vers.Versions.Count}");
+                        LogManager.For("App").Info("Session", $"Versions count : {vers.Versions?.Count}");
                         
                         if (vers.Versions is { Count: > 0 })
                         {
@@ -614,7 +619,8 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
 
     public ICommand OrderDownSchema { get; }
 
-    private bool _dbArgsChecking;
+    /// <summary>How many connection checks are running.</summary>
+    private int _dbArgsChecking;
 
     public bool UseDebugTool => DebugTooling.DebugOptions.DebugToolInitialized;
 
