@@ -55,63 +55,85 @@ namespace AnalyseToolWpf.PagesData
 
             // The token is captured locally; a later search replacing the field does not affect
             // this run's token.
-            await Task.Run(async () =>
+            try
             {
-                try
+                await Task.Run(async () =>
                 {
-                    // Set the loading state
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(true));
-
-                    UnitInfo? unitInfo = null;
-
-                    // Check for cancellation
-                    token.ThrowIfCancellationRequested();
-
-                    // Clearing DataContext before querying stops the previous unit's data showing
-                    // while loading.
-                    IsWorkingOn = true;
-                    // Clear the previous data context
-                    dp.Dispatcher.Invoke(() => dp.DataContext = null);
-
-                    // Check for cancellation
-                    token.ThrowIfCancellationRequested();
-
-                    DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
-                    // Perform the long-running operation using the token
-                    unitInfo = await new Query(token).GetUnitInfo(e);
-
-
-                    // Check for cancellation
-                    token.ThrowIfCancellationRequested();
-
-                    dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
-                    IsWorkingOn = false;
-
-                    // Input priority defers focusing until pending layout completes, so the search
-                    // box can take keyboard focus.
-                    dp.Dispatcher.BeginInvoke(new Action(() =>
+                    try
                     {
-                        dp.SearchTextBox.Focus();
-                        Keyboard.Focus(dp.SearchTextBox);
-                    }), System.Windows.Threading.DispatcherPriority.Input);
-                }
-                catch (OperationCanceledException)
+                        // Set the loading state
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(true));
+
+                        UnitInfo? unitInfo = null;
+
+                        // Check for cancellation
+                        token.ThrowIfCancellationRequested();
+
+                        // Clearing DataContext before querying stops the previous unit's data showing
+                        // while loading.
+                        IsWorkingOn = true;
+                        // Clear the previous data context
+                        dp.Dispatcher.Invoke(() => dp.DataContext = null);
+
+                        // Check for cancellation
+                        token.ThrowIfCancellationRequested();
+
+                        DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
+                        // Perform the long-running operation using the token
+                        unitInfo = await new Query(token).GetUnitInfo(e);
+
+
+                        // Check for cancellation
+                        token.ThrowIfCancellationRequested();
+
+                        dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
+                        IsWorkingOn = false;
+
+                        // Input priority defers focusing until pending layout completes, so the search
+                        // box can take keyboard focus.
+                        dp.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            dp.SearchTextBox.Focus();
+                            Keyboard.Focus(dp.SearchTextBox);
+                        }), System.Windows.Threading.DispatcherPriority.Input);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // A newer search still runs and clears the working state itself.
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
+                    }
+                    finally
+                    {
+                        // Loading is cleared on every path, including success, unless a newer
+                        // search has replaced this one.
+                        if (token == _searchCancellationTokenSource.Token)
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    }
+                }, token);
+            }
+            catch (OperationCanceledException)
+            {
+                // Cancelled before the run started; if it is still the latest search, the
+                // working state of the search it replaced is cleared here.
+                if (token == _searchCancellationTokenSource.Token)
                 {
                     IsWorkingOn = false;
                     dp.Dispatcher.Invoke(() => dp.SetLoading(false));
                 }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.Message);
-                    IsWorkingOn = false;
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                }
-                finally
-                {
-                    // Loading is cleared on every path, including success.
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                }
-            }, token);
+            }
         }
 
         public void CancelSearch()

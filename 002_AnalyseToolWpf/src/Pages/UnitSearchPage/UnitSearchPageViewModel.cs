@@ -473,7 +473,7 @@ public class UnitSearchPageViewModel : ViewModelBase
                 !string.IsNullOrWhiteSpace(extCarrierInfo.CarrierId) &&
                 unitInfo.CarrierUnitInfo.CarrierId != extCarrierInfo.CarrierId
                     ? $"{unitInfo.CarrierUnitInfo.CarrierId} ({extCarrierInfo.CarrierId})"
-                    : unitInfo.CarrierUnitInfo.CarrierId
+                    : unitInfo.CarrierUnitInfo?.CarrierId
         };
             
         // If this ID is existing in history -> Remove it before adding and put onto top of history
@@ -713,6 +713,8 @@ public class UnitSearchPageViewModel : ViewModelBase
 
         // Create a new cancel object
         _cts = new CancellationTokenSource();
+        // This search keeps its own source and query; a later search replaces the fields.
+        var cts = _cts;
 
         // Flush model singletons
         ClearModel();
@@ -723,6 +725,7 @@ public class UnitSearchPageViewModel : ViewModelBase
         // A fresh Query per search is bound to this search's token, so cancelling reaches both
         // backend calls.
         _query = new Query(_cts.Token);
+        var query = _query;
 
         AiSearchIsBusy = false;
         AiFieldEnabled = false;
@@ -735,24 +738,28 @@ public class UnitSearchPageViewModel : ViewModelBase
             {
                 // Get unit info from backend
                 LogManager.For("App").Info("SearchUnit", $"> ID : {unitId}");
-                var unitInfo = await _query.GetUnitInfo(unitId);
+                var unitInfo = await query.GetUnitInfo(unitId);
 
                 // Stops before the carrier lookup and before touching the UI when the search was
                 // cancelled during the first call.
-                _cts.Token.ThrowIfCancellationRequested();
+                cts.Token.ThrowIfCancellationRequested();
 
                 // Get extra information about the carrier info
                 CarrierSubUnitInfo extCar = null;
                 if (unitInfo is { CarrierUnitInfo: not null } &&
                     !string.IsNullOrWhiteSpace(unitInfo.CarrierUnitInfo.CarrierId))
                 {
-                    extCar = await _query.GetCarrierSubUnitInfo(unitInfo.CarrierUnitInfo.CarrierId);
+                    extCar = await query.GetCarrierSubUnitInfo(unitInfo.CarrierUnitInfo.CarrierId);
                 }
 
                 // A null result, or one without UnitId, leaves the page in its cleared state.
-                // InitModel sets bound properties, so it runs on the UI thread.
+                // InitModel sets bound properties, so it runs on the UI thread, and only while
+                // this search is not cancelled.
                 if (unitInfo?.UnitId != null)
-                    Application.Current.Dispatcher.Invoke(() => InitModel(unitInfo, extCar));
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (!cts.IsCancellationRequested) InitModel(unitInfo, extCar);
+                    });
             }
             catch (OperationCanceledException)
             {
@@ -765,8 +772,11 @@ public class UnitSearchPageViewModel : ViewModelBase
             finally
             {
                 // Runs on cancel and error too, so the busy state and command availability are
-                // released on every path.
-                Application.Current.Dispatcher.Invoke(() => IsBusy = false);
+                // released on every path, unless a newer search has taken over the busy state.
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    if (_cts == cts) IsBusy = false;
+                });
             }
         });
 
