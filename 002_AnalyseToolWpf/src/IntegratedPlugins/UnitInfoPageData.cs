@@ -52,71 +52,60 @@ namespace AnalyseToolWpf.IntegratedPlugins
             _searchCancellationTokenSource = new CancellationTokenSource();
             var token = _searchCancellationTokenSource.Token;
 
-            try
-            {
-                await Task.Run(async () =>
-                    {
-                        try
-                        {
-                            dp.Dispatcher.Invoke(() => dp.SetLoading(true));
-                            UnitInfo? unitInfo = null;
-                            // Cancellation is checked between steps so a superseded search stops
-                            // before it touches the page.
-                            token.ThrowIfCancellationRequested();
-
-                            this.IsWorkingOn = true;
-                            // Clears the old result first, so stale data never shows while the new
-                            // query runs.
-                            dp.Dispatcher.Invoke(() => dp.DataContext = null);
-                            token.ThrowIfCancellationRequested();
-
-                            DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
-                            unitInfo = await new Query(token).GetUnitInfo(e);
-
-                            // A search cancelled during the query must not overwrite a newer result.
-                            token.ThrowIfCancellationRequested();
-                            dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
-                            this.IsWorkingOn = false;
-
-                            // Focus is queued at Input priority, so the search box gets it back only
-                            // after the new binding has been applied.
-                            dp.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                dp.SearchTextBox.Focus();
-                                Keyboard.Focus(dp.SearchTextBox);
-                            }), System.Windows.Threading.DispatcherPriority.Input);
-                        }
-                        catch (OperationCanceledException)
-                        {
-                            // A newer search still runs and clears the working state itself.
-                            if (token == _searchCancellationTokenSource.Token)
-                            {
-                                this.IsWorkingOn = false;
-                                dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                            }
-                        }
-                        catch (Exception ex)
-                        {
-                            Console.WriteLine(ex.Message);
-                            if (token == _searchCancellationTokenSource.Token)
-                            {
-                                this.IsWorkingOn = false;
-                                dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                            }
-                        }
-                        finally { if (token == _searchCancellationTokenSource.Token) dp.Dispatcher.Invoke(() => dp.SetLoading(false)); }
-                    }, token);
-            }
-            catch (OperationCanceledException)
-            {
-                // Cancelled before the run started; if it is still the latest search, the
-                // working state of the search it replaced is cleared here.
-                if (token == _searchCancellationTokenSource.Token)
+            // The token is not handed to Task.Run: a run cancelled before it starts still ends
+            // in the catch below instead of throwing out of this async void method.
+            await Task.Run(async () =>
                 {
-                    this.IsWorkingOn = false;
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                }
-            }
+                    try
+                    {
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(true));
+                        UnitInfo? unitInfo = null;
+                        // Cancellation is checked between steps so a superseded search stops
+                        // before it touches the page.
+                        token.ThrowIfCancellationRequested();
+
+                        this.IsWorkingOn = true;
+                        // Clears the old result first, so stale data never shows while the new
+                        // query runs.
+                        dp.Dispatcher.Invoke(() => dp.DataContext = null);
+                        token.ThrowIfCancellationRequested();
+
+                        DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
+                        unitInfo = await new Query(token).GetUnitInfo(e);
+
+                        // A search cancelled during the query must not overwrite a newer result.
+                        token.ThrowIfCancellationRequested();
+                        dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
+                        this.IsWorkingOn = false;
+
+                        // Focus is queued at Input priority, so the search box gets it back only
+                        // after the new binding has been applied.
+                        dp.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            dp.SearchTextBox.Focus();
+                            Keyboard.Focus(dp.SearchTextBox);
+                        }), System.Windows.Threading.DispatcherPriority.Input);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // A superseded search leaves the working state to the newer one.
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            this.IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            this.IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
+                    }
+                    finally { if (token == _searchCancellationTokenSource.Token) dp.Dispatcher.Invoke(() => dp.SetLoading(false)); }
+                });
         }
 
         /// <summary>

@@ -54,86 +54,74 @@ namespace AnalyseToolWpf.PagesData
             CancellationToken token = _searchCancellationTokenSource.Token;
 
             // The token is captured locally; a later search replacing the field does not affect
-            // this run's token.
-            try
+            // this run's token. It is not handed to Task.Run: a run cancelled before it starts
+            // still ends in the catch below instead of throwing out of this async void method.
+            await Task.Run(async () =>
             {
-                await Task.Run(async () =>
+                try
                 {
-                    try
-                    {
-                        // Set the loading state
-                        dp.Dispatcher.Invoke(() => dp.SetLoading(true));
+                    // Set the loading state
+                    dp.Dispatcher.Invoke(() => dp.SetLoading(true));
 
-                        UnitInfo? unitInfo = null;
+                    UnitInfo? unitInfo = null;
 
-                        // Check for cancellation
-                        token.ThrowIfCancellationRequested();
+                    // Check for cancellation
+                    token.ThrowIfCancellationRequested();
 
-                        // Clearing DataContext before querying stops the previous unit's data showing
-                        // while loading.
-                        IsWorkingOn = true;
-                        // Clear the previous data context
-                        dp.Dispatcher.Invoke(() => dp.DataContext = null);
+                    // Clearing DataContext before querying stops the previous unit's data showing
+                    // while loading.
+                    IsWorkingOn = true;
+                    // Clear the previous data context
+                    dp.Dispatcher.Invoke(() => dp.DataContext = null);
 
-                        // Check for cancellation
-                        token.ThrowIfCancellationRequested();
+                    // Check for cancellation
+                    token.ThrowIfCancellationRequested();
 
-                        DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
-                        // Perform the long-running operation using the token
-                        unitInfo = await new Query(token).GetUnitInfo(e);
+                    DebugTerminal.Send($"========== [{DateTime.Now:HH:mm:ss.fff}] NEW UNITINFO | ID : {e} ==========");
+                    // Perform the long-running operation using the token
+                    unitInfo = await new Query(token).GetUnitInfo(e);
 
 
-                        // Check for cancellation
-                        token.ThrowIfCancellationRequested();
+                    // Check for cancellation
+                    token.ThrowIfCancellationRequested();
 
-                        dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
-                        IsWorkingOn = false;
-
-                        // Input priority defers focusing until pending layout completes, so the search
-                        // box can take keyboard focus.
-                        dp.Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            dp.SearchTextBox.Focus();
-                            Keyboard.Focus(dp.SearchTextBox);
-                        }), System.Windows.Threading.DispatcherPriority.Input);
-                    }
-                    catch (OperationCanceledException)
-                    {
-                        // A newer search still runs and clears the working state itself.
-                        if (token == _searchCancellationTokenSource.Token)
-                        {
-                            IsWorkingOn = false;
-                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine(ex.Message);
-                        if (token == _searchCancellationTokenSource.Token)
-                        {
-                            IsWorkingOn = false;
-                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                        }
-                    }
-                    finally
-                    {
-                        // Loading is cleared on every path, including success, unless a newer
-                        // search has replaced this one.
-                        if (token == _searchCancellationTokenSource.Token)
-                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
-                    }
-                }, token);
-            }
-            catch (OperationCanceledException)
-            {
-                // Cancelled before the run started; if it is still the latest search, the
-                // working state of the search it replaced is cleared here.
-                if (token == _searchCancellationTokenSource.Token)
-                {
+                    dp.Dispatcher.Invoke(() => dp.DataContext = new UnitInfoViewModel(unitInfo));
                     IsWorkingOn = false;
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+
+                    // Input priority defers focusing until pending layout completes, so the search
+                    // box can take keyboard focus.
+                    dp.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        dp.SearchTextBox.Focus();
+                        Keyboard.Focus(dp.SearchTextBox);
+                    }), System.Windows.Threading.DispatcherPriority.Input);
                 }
-            }
+                catch (OperationCanceledException)
+                {
+                    // A superseded search leaves the working state to the newer one.
+                    if (token == _searchCancellationTokenSource.Token)
+                    {
+                        IsWorkingOn = false;
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                    if (token == _searchCancellationTokenSource.Token)
+                    {
+                        IsWorkingOn = false;
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    }
+                }
+                finally
+                {
+                    // Loading is cleared on every path, including success, unless a newer
+                    // search has replaced this one.
+                    if (token == _searchCancellationTokenSource.Token)
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                }
+            });
         }
 
         public void CancelSearch()
