@@ -52,6 +52,8 @@ namespace AnalyseToolWpf.IntegratedPlugins
             _searchCancellationTokenSource = new CancellationTokenSource();
             var token = _searchCancellationTokenSource.Token;
 
+            // The token is not handed to Task.Run: a run cancelled before it starts still ends
+            // in the catch below instead of throwing out of this async void method.
             await Task.Run(async () =>
                 {
                     try
@@ -86,17 +88,24 @@ namespace AnalyseToolWpf.IntegratedPlugins
                     }
                     catch (OperationCanceledException)
                     {
-                        this.IsWorkingOn = false;
-                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        // A superseded search leaves the working state to the newer one.
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            this.IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
-                        this.IsWorkingOn = false;
-                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        if (token == _searchCancellationTokenSource.Token)
+                        {
+                            this.IsWorkingOn = false;
+                            dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                        }
                     }
-                    finally { dp.Dispatcher.Invoke(() => dp.SetLoading(false)); }
-                }, token);
+                    finally { if (token == _searchCancellationTokenSource.Token) dp.Dispatcher.Invoke(() => dp.SetLoading(false)); }
+                });
         }
 
         /// <summary>

@@ -54,7 +54,8 @@ namespace AnalyseToolWpf.PagesData
             CancellationToken token = _searchCancellationTokenSource.Token;
 
             // The token is captured locally; a later search replacing the field does not affect
-            // this run's token.
+            // this run's token. It is not handed to Task.Run: a run cancelled before it starts
+            // still ends in the catch below instead of throwing out of this async void method.
             await Task.Run(async () =>
             {
                 try
@@ -97,21 +98,30 @@ namespace AnalyseToolWpf.PagesData
                 }
                 catch (OperationCanceledException)
                 {
-                    IsWorkingOn = false;
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    // A superseded search leaves the working state to the newer one.
+                    if (token == _searchCancellationTokenSource.Token)
+                    {
+                        IsWorkingOn = false;
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    }
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    IsWorkingOn = false;
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    if (token == _searchCancellationTokenSource.Token)
+                    {
+                        IsWorkingOn = false;
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    }
                 }
                 finally
                 {
-                    // Loading is cleared on every path, including success.
-                    dp.Dispatcher.Invoke(() => dp.SetLoading(false));
+                    // Loading is cleared on every path, including success, unless a newer
+                    // search has replaced this one.
+                    if (token == _searchCancellationTokenSource.Token)
+                        dp.Dispatcher.Invoke(() => dp.SetLoading(false));
                 }
-            }, token);
+            });
         }
 
         public void CancelSearch()
