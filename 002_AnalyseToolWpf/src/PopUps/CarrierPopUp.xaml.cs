@@ -13,8 +13,8 @@ namespace AnalyseToolWpf.PopUps;
 public partial class CarrierPopUp
 {
     /// <summary>
-    /// One token source serves every query in this popup; once Stop cancels it, it is never
-    /// replaced, so later queries from this popup get an already cancelled token.
+    /// One token source serves every query in this popup; Stop cancels it and puts a new one in
+    /// its place, so later queries from this popup run again.
     /// </summary>
     private System.Threading.CancellationTokenSource _cts = new();
     public CarrierPopUp(string unitId)
@@ -147,9 +147,9 @@ public partial class CarrierPopUp
     /// <param name="e"></param>
     private void StopSrcButton_OnClick(object sender, System.Windows.RoutedEventArgs e)
     {
-        // Cancellation cannot be undone on this source, so every later query in this popup is
-        // cancelled too.
+        // Cancellation cannot be undone on this source, so later queries get a new one.
         _cts.Cancel();
+        _cts = new();
         Dispatcher.Invoke(()=> LoadingScreen.Visibility = System.Windows.Visibility.Hidden);
     }
     

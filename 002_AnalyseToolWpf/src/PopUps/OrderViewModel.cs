@@ -56,8 +56,9 @@ namespace AnalyseToolWpf.PopUps
 		{
 			get
 			{
-				// Started 45 of an initial 60 gives 4500 / 60.0 = 75, shown as "75%".
-				return string.Format("{0}%", (int)Math.Round(((100 * QtyStartedInt) ?? 0) / (double?)QtyInitialInt ?? 0));
+				// Started 45 of an initial 60 gives 4500 / 60.0 = 75, shown as "75%"; an initial 0
+				// gives "0%".
+				return string.Format("{0}%", QtyInitialInt == 0 ? 0 : (int)Math.Round(((100 * QtyStartedInt) ?? 0) / (double?)QtyInitialInt ?? 0));
 			}
 		}
 
@@ -83,8 +84,9 @@ namespace AnalyseToolWpf.PopUps
 			get
 			{
 				// The division is integer division on int? before the cast, so the fraction is
-				// dropped. A total of 40 with a loss of 3 gives 3700 / 40 = 92, shown as "92.00%".
-				return string.Format("{0:F2}%", (int)Math.Round((double)(100 * ((QtyTotalInt ?? 0) - (QtyLossInt ?? 0)) / QtyTotalInt ?? 0)));
+				// dropped. A total of 40 with a loss of 3 gives 3700 / 40 = 92, shown as "92.00%"; a
+				// total of 0 gives "0.00%".
+				return string.Format("{0:F2}%", QtyTotalInt == 0 ? 0 : (int)Math.Round((double)(100 * ((QtyTotalInt ?? 0) - (QtyLossInt ?? 0)) / QtyTotalInt ?? 0)));
 			}
 		}
 

@@ -215,15 +215,16 @@ public class CarrierPopUpViewModel : ViewModelBase
 
     /// <summary>
     /// async void: exceptions are logged here, since none can reach the caller. IsBusy is cleared
-    /// in finally even on failure.
+    /// in finally even on failure, unless a sub-unit load started meanwhile and clears it itself.
     /// </summary>
     public async void InitContent(string unitId)
     {
         IsBusy = true;
+        CancellationTokenSource? cts = null;
         try
         {
             _cts?.Cancel();
-            _cts = new CancellationTokenSource();
+            _cts = cts = new CancellationTokenSource();
             _query = new Query(_cts.Token);
 
             var carriers = await new Query(_cts.Token).GetCarriersInfo(unitId);
@@ -243,23 +244,25 @@ public class CarrierPopUpViewModel : ViewModelBase
         }
         finally
         {
-            IsBusy = false;
+            if (_cts == cts)
+                IsBusy = false;
         }
     }
 
     /// <summary>
     /// Requests cancellation of any earlier load before starting this one. Errors are logged and
-    /// the overlay is always hidden.
+    /// the overlay is hidden unless a newer load has started meanwhile.
     /// </summary>
     private async void SearchSubUnits(string carrierId, string carrierIdType)
     {
         IsBusy = true;
+        CancellationTokenSource? cts = null;
         try
         {
             SubUnits.Clear();
 
             _cts?.Cancel();
-            _cts = new CancellationTokenSource();
+            _cts = cts = new CancellationTokenSource();
             _query = new Query(_cts.Token);
             var subInfo = await _query.GetCarrierSubUnitsInfo(carrierId, carrierIdType);
             // A null result or null Values leaves the grid empty.
@@ -276,7 +279,8 @@ public class CarrierPopUpViewModel : ViewModelBase
         }
         finally
         {
-            IsBusy = false;
+            if (_cts == cts)
+                IsBusy = false;
         }
     }
 }

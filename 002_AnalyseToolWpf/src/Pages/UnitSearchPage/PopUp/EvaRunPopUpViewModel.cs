@@ -583,16 +583,16 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
 
 		/// <summary>
 		/// Loads header, parameters, steps and attributes for the run key and sequence, one after
-		/// another, and assigns them only after all four return. Starting it cancels a run-data
-		/// load that is still in progress.
+		/// another, and assigns them only after all four return. A run-data load that is still in
+		/// progress goes on, on the same token.
 		/// </summary>
 		public async void InitTestPlanData(EvaInfo evaInfo)
 		{
 			IsBusy = true;
-			// Replacing the token here also cancels InitRunData if it is still running. The run
-			// tab then keeps whatever values it had before.
-			_cts?.Cancel();
-			_cts = new CancellationTokenSource();
+			// The token of a still running InitRunData is kept, so the run tab still fills and Stop
+			// cancels both. A new one is made only when there is none or Stop has cancelled it.
+			if (_cts == null || _cts.IsCancellationRequested)
+				_cts = new CancellationTokenSource();
 			_query = new Query(_cts.Token);
 
 			try

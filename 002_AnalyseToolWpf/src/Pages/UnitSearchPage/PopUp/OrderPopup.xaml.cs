@@ -32,6 +32,10 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         private int _inventoryMaxPage = 0;
         private int _inventoryCurrentCount = 0;
         /// <summary>
+        /// Counts the inventory loads; only the latest one fills the grid.
+        /// </summary>
+        private int _inventoryLoadRun = 0;
+        /// <summary>
         /// The defaults are page 1 and 500 rows per page. CustomWhere must match case 0 ("Active")
         /// in InvStateSel_OnSelectionChanged, because the combo box starts at index 0.
         /// </summary>
@@ -117,6 +121,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         private async void LoadInventory()
         {
             if (_onFirstLoadInventory) return;
+            var run = ++_inventoryLoadRun;
             
             this.Dispatcher.Invoke(() =>
             {
@@ -143,6 +148,9 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
                 // shows "0".
                 invAll = new Query().GetResultCount("WIP.V_WIP_SUBSET_JOIN", "JOB", $"'{OrderId.Replace("'", "''")}'").Result?.ToString() ?? "0";
             });
+
+            // A newer load started meanwhile: it cleared the grid and fills it itself.
+            if (run != _inventoryLoadRun) return;
 
             this.Dispatcher.Invoke(() =>
             {
@@ -232,6 +240,8 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
             // The server sort is cleared together with the column arrows below, so the grid never
             // shows a sort that is no longer applied.
             _inventoryQuerySettings.OrderBy = null;
+            // The new filter may have fewer pages, so it starts again on the first.
+            _inventoryQuerySettings.Page = 1;
             
             var sel = 0;
 
@@ -287,9 +297,9 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
             var hC = e.Column;
             var i = hC.DisplayIndex;
             
-            // At this event SortDirection still holds the direction from before this click.
-            // Unsorted maps to DESC and Ascending maps to ASC.
-            var sD = (hC.SortDirection ?? ListSortDirection.Descending) == ListSortDirection.Ascending ? "ASC" : "DESC";
+            // At this event SortDirection still holds the direction from before this click; the
+            // grid then turns Ascending into Descending and anything else into Ascending.
+            var sD = hC.SortDirection == ListSortDirection.Ascending ? "DESC" : "ASC";
             
             switch (i)
             {

@@ -38,9 +38,9 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         public int? QtyInitialInt { get; set; }
         /// <summary>
         /// Started as a rounded share of the initial quantity, e.g. started 45 of initial 60 gives
-        /// "75%". A null initial quantity gives "0%".
+        /// "75%". A null or zero initial quantity gives "0%".
         /// </summary>
-        public string OrderSizePercentage => $"{(int)System.Math.Round(((100 * QtyStartedInt) ?? 0) / (double?)QtyInitialInt ?? 0)}%";
+        public string OrderSizePercentage => $"{(QtyInitialInt == 0 ? 0 : (int)System.Math.Round(((100 * QtyStartedInt) ?? 0) / (double?)QtyInitialInt ?? 0))}%";
         /// <summary>
         /// Adjusted total before started, e.g. "63 / 45".
         /// </summary>
@@ -51,7 +51,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         public int? QtyTotalInt { get; set; }
         public string QtyStarted => QtyStartedInt.ToString() ?? "0";
         public int? QtyStartedInt { get; set; }
-        public string QtyPassPercentage => $"{(int)System.Math.Round((double)(100 * (QtyTotalInt ?? -QtyLossInt ?? 0) / QtyTotalInt ?? 0)):F2}%";
+        public string QtyPassPercentage => $"{(QtyTotalInt == 0 ? 0 : (int)System.Math.Round((double)(100 * ((QtyTotalInt ?? 0) - (QtyLossInt ?? 0)) / QtyTotalInt ?? 0))):F2}%";
         public string QtyPass => QtyPassInt.ToString() ?? "0";
         public int? QtyPassInt { get; set; }
         public string QtyFail => QtyFailInt.ToString() ?? "0";
