@@ -106,7 +106,7 @@ public class DebugToolTests
 
         Assert.Contains("Delete failed (not found).", output);
         Assert.Contains("Saved: " + Path.Combine(DebugToolStorage.StorageFolder, "debugtool.dev.json"), output);
-        Assert.Contains(" - debugtool.dev", output);
+        Assert.Contains(" - dev" + Environment.NewLine, output);
         Assert.Contains("Loaded (2): ", output);
         Assert.Equal("two words", DebugOptions.GetString("Key"));
         Assert.Equal("C:\\x\\", DebugOptions.GetString("Path"));
@@ -114,7 +114,18 @@ public class DebugToolTests
         Assert.Contains("Load failed (file not found or invalid).", output);
         Assert.Contains("Deleted: ", output);
         Assert.Contains("Usage: ", output);
-        Assert.DoesNotContain("debugtool.dev", DebugToolStorage.ListSaves());
+        Assert.DoesNotContain("dev", DebugToolStorage.ListSaves());
+    }
+
+    [Fact]
+    public void ListedSaveNamesLoadAndDelete()
+    {
+        var listed = DebugConsole.Type("set Key 1", "save listed", "saves");
+        var name = listed.Split(Environment.NewLine).Single(l => l.StartsWith(" - ") && l.Contains("listed")).Substring(3);
+
+        var output = DebugConsole.Type("load " + name, "del " + name);
+        Assert.Contains("Loaded (1): ", output);
+        Assert.Contains("Deleted: ", output);
     }
 
     [Fact]

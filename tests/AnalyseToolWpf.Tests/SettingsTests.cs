@@ -48,6 +48,22 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ReadingOrRemovingAMissingPathLeavesTheDataAsItWas()
+    {
+        var file = NewFile();
+        Settings.Initialize(file, 1, () => new JObject { ["Grid"] = new JObject { ["Widths"] = new JArray(10) } });
+        var before = Settings.Get.ToString();
+
+        Assert.Null(Settings.GetToken("Grid.Missing.Key"));
+        Assert.Null(Settings.GetToken("Grid.Widths[3].Width"));
+        Settings.RemovePath("Other.Missing.Key");
+        Settings.ReplayAllChanged("Grid.Widths[5].Width");
+
+        Assert.Equal(before, Settings.Get.ToString());
+        Assert.Equal(before, JObject.Parse(File.ReadAllText(file))["data"].ToString());
+    }
+
+    [Fact]
     public void OlderFileIsMigratedForward()
     {
         var file = NewFile();

@@ -83,9 +83,13 @@ namespace AnalyseToolWpf.DebugTooling
             // yield break means the folder check runs only when the result is enumerated.
             if (!Directory.Exists(StorageFolder)) yield break;
 
-            // Also lists the default file as "debugtool" and others as "debugtool.name".
+            // Lists the names that load and del take: the default file as "debugtool", others
+            // without the "debugtool." that MakeFileName adds.
             foreach (var f in Directory.GetFiles(StorageFolder, "*.json"))
-                yield return Path.GetFileNameWithoutExtension(f);
+            {
+                var n = Path.GetFileNameWithoutExtension(f);
+                yield return n.StartsWith(DefaultName + ".", StringComparison.OrdinalIgnoreCase) ? n.Substring(DefaultName.Length + 1) : n;
+            }
         }
 
         public static bool TryDelete(string name, out string path)

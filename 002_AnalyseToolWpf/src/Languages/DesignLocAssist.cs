@@ -77,13 +77,20 @@ namespace AnalyseToolWpf.Languages
             // unchanged.
             var prefix = GetPrefix(d) ?? string.Empty;
             var suffix = GetSuffix(d) ?? string.Empty;
+            // The control's own text already carries the affixes of the last run; they are taken
+            // off before the current ones go on, so they are not doubled.
+            var oldPrefix = (e.Property == PrefixProperty ? e.OldValue as string : prefix) ?? string.Empty;
+            var oldSuffix = (e.Property == SuffixProperty ? e.OldValue as string : suffix) ?? string.Empty;
+            string Bare(string s) =>
+                s.Length >= oldPrefix.Length + oldSuffix.Length && s.StartsWith(oldPrefix) && s.EndsWith(oldSuffix)
+                    ? s.Substring(oldPrefix.Length, s.Length - oldPrefix.Length - oldSuffix.Length) : s;
 
             // ---- TextBlock ---------------------------------------------
             if (d is TextBlock tb)
             {
                 // The attached value wins. Without it, the control's current text gets the prefix
                 // and suffix.
-                var txt = GetText(d) ?? tb.Text ?? string.Empty;
+                var txt = GetText(d) ?? Bare(tb.Text ?? string.Empty);
                 tb.Text = prefix + txt + suffix;
                 return;
             }
@@ -93,7 +100,7 @@ namespace AnalyseToolWpf.Languages
             {
                 // There is no return here. A HeaderedContentControl is also a ContentControl, so
                 // the next block updates its Content too.
-                var header = GetHeader(d) ?? hc.Header as string ?? string.Empty;
+                var header = GetHeader(d) ?? Bare(hc.Header as string ?? string.Empty);
                 hc.Header = prefix + header + suffix;
             }
 
@@ -102,7 +109,7 @@ namespace AnalyseToolWpf.Languages
             {
                 // If Content is not a string, it is treated as empty and replaced by prefix plus
                 // suffix.
-                var content = GetContent(d) ?? cc.Content as string ?? string.Empty;
+                var content = GetContent(d) ?? Bare(cc.Content as string ?? string.Empty);
                 cc.Content = prefix + content + suffix;
                 return;
             }
@@ -110,7 +117,7 @@ namespace AnalyseToolWpf.Languages
             // ---- AccessText (Label access key wrapper) -----------------
             if (d is AccessText at)
             {
-                var txt = GetText(d) ?? at.Text ?? string.Empty;
+                var txt = GetText(d) ?? Bare(at.Text ?? string.Empty);
                 at.Text = prefix + txt + suffix;
                 return;
             }
@@ -124,7 +131,7 @@ namespace AnalyseToolWpf.Languages
             var textProp = type.GetProperty("Text");
             if (textProp != null && textProp.CanWrite)
             {
-                var txt = GetText(d) ?? textProp.GetValue(d) as string ?? string.Empty;
+                var txt = GetText(d) ?? Bare(textProp.GetValue(d) as string ?? string.Empty);
                 textProp.SetValue(d, prefix + txt + suffix);
                 return;
             }
@@ -132,7 +139,7 @@ namespace AnalyseToolWpf.Languages
             var contentProp = type.GetProperty("Content");
             if (contentProp != null && contentProp.CanWrite)
             {
-                var content = GetContent(d) ?? contentProp.GetValue(d) as string ?? string.Empty;
+                var content = GetContent(d) ?? Bare(contentProp.GetValue(d) as string ?? string.Empty);
                 contentProp.SetValue(d, prefix + content + suffix);
             }
 
@@ -140,7 +147,7 @@ namespace AnalyseToolWpf.Languages
             var headerProp = type.GetProperty("Header");
             if (headerProp != null && headerProp.CanWrite)
             {
-                var header = GetHeader(d) ?? headerProp.GetValue(d) as string ?? string.Empty;
+                var header = GetHeader(d) ?? Bare(headerProp.GetValue(d) as string ?? string.Empty);
                 headerProp.SetValue(d, prefix + header + suffix);
             }
 

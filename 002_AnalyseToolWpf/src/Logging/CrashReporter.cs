@@ -26,13 +26,14 @@ namespace AnalyseToolWpf.Logging
             };
 
             // SetObserved marks the task exception as handled, so the runtime's
-            // unobserved-exception policy does not escalate it. The report is still written.
+            // unobserved-exception policy does not escalate it. The report is still written, and
+            // the sinks are only flushed, since the process keeps running and logging.
             TaskScheduler.UnobservedTaskException += (_, e) =>
             {
                 // ha nem figyeltél rá, különben csak úgy elnyeli a halál
                 WriteCrash("TaskScheduler.UnobservedTaskException", e.Exception);
                 e.SetObserved();
-                LogManager.FlushAndShutdown();
+                LogManager.Flush();
             };
 
             // Only registered if a WPF Application already exists, so Install has to run after the
@@ -62,7 +63,8 @@ namespace AnalyseToolWpf.Logging
                 var ts = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
                 var path = Path.Combine(_dir, $"crash_{ts}.txt");
 
-                using var sw = new StreamWriter(path);
+                // Appends, so a second crash within the same second keeps the first report.
+                using var sw = new StreamWriter(path, append: true);
                 sw.WriteLine("Source: " + source);
                 sw.WriteLine("Time: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
                 sw.WriteLine("Machine: " + Environment.MachineName);

@@ -90,6 +90,20 @@ namespace AnalyseToolWpf.Logging
         }
 
         /// <summary>
+        /// Waits for the sinks to write what they hold; they keep accepting lines.
+        /// </summary>
+        public static void Flush()
+        {
+            LogConfig cfg;
+            lock (_lock) cfg = _cfg;
+
+            foreach (var s in cfg.Sinks)
+            {
+                try { s.Flush(); } catch { }
+            }
+        }
+
+        /// <summary>
         /// Afterwards the file sink accepts no more lines, even if the process keeps running.
         /// </summary>
         public static void FlushAndShutdown()

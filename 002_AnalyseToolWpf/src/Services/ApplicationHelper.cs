@@ -86,5 +86,5 @@ public static class ApplicationHelper
     /// Return with application version
     /// </summary>
     public static string AppVersion
-        => Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyVersionAttribute>()?.Version ?? "1.0.0.0";
+        => Assembly.GetExecutingAssembly().GetName().Version?.ToString() ?? "1.0.0.0";
 }

@@ -96,6 +96,8 @@ public sealed class PopUpHost : IDisposable
             // get a size first.
             _owner.Dispatcher.BeginInvoke(() =>
             {
+                // A Hide that came before the dispatcher ran cancels the deferred show.
+                if (!_cfg.IsOpen) return;
                 UpdateBounds();
                 _popUpWindow.Show();
             });

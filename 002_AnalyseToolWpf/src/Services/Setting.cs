@@ -312,6 +312,8 @@ namespace AnalyseToolWpf.Services
                         ReplaceCurrent(ref cur, newArr);     // ★ 부모에 붙인 뒤, cur를 새 값으로 교체
                         arr = newArr;
                     }
+                    // A read or remove stops at a missing slot instead of padding the live data.
+                    if (!createMissing && (s.Index >= arr.Count || arr[s.Index].Type == JTokenType.Null)) return (null, null);
                     EnsureArraySize(arr, s.Index);
                     // A null slot becomes a container whose kind depends on the next segment: an
                     // index gives an array, a name gives an object.
@@ -329,6 +331,7 @@ namespace AnalyseToolWpf.Services
                         ReplaceCurrent(ref cur, newObj);     // ★ 동일
                         obj = newObj;
                     }
+                    if (!createMissing && obj[s.Name] == null) return (null, null);
                     if (obj[s.Name] == null)
                         obj[s.Name] = segs[i + 1].IsIndex ? (JToken)new JArray() : new JObject();
                     cur = obj[s.Name];

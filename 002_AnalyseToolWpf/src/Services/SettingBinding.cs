@@ -28,7 +28,7 @@ namespace AnalyseToolWpf.Services
             if (string.IsNullOrWhiteSpace(SettingsPath)) throw new ArgumentNullException(nameof(SettingsPath));
 
             // Each use of the extension creates its own node, which subscribes to the static
-            // Changed event and so stays alive as long as that event does.
+            // Changed event weakly, so it lives only as long as the binding that holds it.
             var node = new SettingsNode(SettingsPath);
             var b = new Binding("Value")
             {
@@ -51,7 +51,12 @@ namespace AnalyseToolWpf.Services
             _path = path;
 
             // 경로에 해당하는 변경만 반영
-            Settings.Changed += OnSettingsChanged;
+            // The static event holds the node only weakly; the handler removes itself once the
+            // node is gone.
+            var weak = new WeakReference<SettingsNode>(this);
+            EventHandler<SettingsChangedEventArgs> handler = null;
+            handler = (s, e) => { if (weak.TryGetTarget(out var node)) node.OnSettingsChanged(s, e); else Settings.Changed -= handler; };
+            Settings.Changed += handler;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
