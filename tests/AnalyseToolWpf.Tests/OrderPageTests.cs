@@ -46,6 +46,14 @@ public class OrderPageTests : IClassFixture<OrderPageTests.Connected>
     }
 
     [Fact]
+    public void OrderRowWithoutReceivedOrRemovedCountsTheTotal()
+    {
+        var row = new OrderInfoViewModel(new OrderInfo { Job = "J1003", QtyTotal = 100, QtyStarted = 40, QtyLoss = 5 });
+
+        Assert.Equal((100, 95.0), (row.CurrentQty, row.Fpy));
+    }
+
+    [Fact]
     public async Task InventoryFetchesThroughItsHeaderFiltersAndSort()
     {
         var inventory = new OrderInventoryPageViewModel();

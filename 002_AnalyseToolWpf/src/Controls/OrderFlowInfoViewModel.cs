@@ -104,7 +104,8 @@ namespace AnalyseToolWpf.Controls
             {
                 LineIcon = PackIconKind.EyeCheck;
             }
-            else if (StepName.Contains("Loader", System.StringComparison.OrdinalIgnoreCase)
+            else if ((StepName.Contains("Loader", System.StringComparison.OrdinalIgnoreCase)
+                    && !StepName.Contains("Unloader", System.StringComparison.OrdinalIgnoreCase))
                 || StepName.Contains("Loading", System.StringComparison.OrdinalIgnoreCase))
             {
                 LineIcon = PackIconKind.Import;

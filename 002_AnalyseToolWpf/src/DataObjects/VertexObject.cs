@@ -64,7 +64,7 @@ namespace AnalyseToolWpf.DataObjects
             else if (StepName.Contains("Label", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.StickerText; }
             else if (StepName.Contains("Laser", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.Asterisk; }
             else if (StepName.Contains("Qgate", StringComparison.OrdinalIgnoreCase) || (StepName.Contains("Q-gate", StringComparison.OrdinalIgnoreCase))) { return PackIconKind.EyeCheck; }
-            else if (StepName.Contains("Loader", StringComparison.OrdinalIgnoreCase) || StepName.Contains("Loading", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.Import; }
+            else if ((StepName.Contains("Loader", StringComparison.OrdinalIgnoreCase) && !StepName.Contains("Unloader", StringComparison.OrdinalIgnoreCase)) || StepName.Contains("Loading", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.Import; }
             else if (StepName.Contains("Dispensing", StringComparison.OrdinalIgnoreCase) || StepName.Contains("Separate", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.Printer3dNozzle; }
             else if (StepName.Contains("Depaneling", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.ScissorsCutting; }
             else if (StepName.Contains("Place", StringComparison.OrdinalIgnoreCase)) { return PackIconKind.SelectPlace; }

@@ -176,7 +176,8 @@ namespace AnalyseToolWpf.Pages
         /// </summary>
         public async Task SearchBarSrcData(string srcOrder, QueryLocator locator, TextMatchMode matchMode)
         {
-            // Any exception ends the search quietly, with OrderInfoLoaded left false.
+            // Any exception ends the search, with OrderInfoLoaded left false, and its message shows
+            // in the snackbar.
             try
             {
                 OrderInfoLoaded = false;
@@ -273,6 +274,7 @@ namespace AnalyseToolWpf.Pages
             }
             catch (Exception ex)
             {
+                StaticSettings.InvokeSnackBar(ex.Message);
             }
         }
 

@@ -64,9 +64,9 @@ public class OrderInfoViewModel
             LocationType = OrderInfoLocationType.Terminated;
         if (orderInfo.IsHistory)
             LocationType = OrderInfoLocationType.History;
-        // Null in any of total, received or removed gives 0. Example: total 100, received 5,
+        // A null total, received or removed count counts as 0. Example: total 100, received 5,
         // removed 3 gives 102.
-        CurrentQty = ((orderInfo.QtyTotal + orderInfo.QtyReceived) - orderInfo.QtyRemoved) ?? 0;
+        CurrentQty = (orderInfo.QtyTotal ?? 0) + (orderInfo.QtyReceived ?? 0) - (orderInfo.QtyRemoved ?? 0);
         // Share of current quantity not lost, as a percent. Example: current 102, loss 2 gives
         // 98.04%. Zero or negative current gives 0, avoiding division by zero.
         Fpy = CurrentQty > 0 ? ((double)(CurrentQty - (orderInfo.QtyLoss ?? 0)) / CurrentQty) * 100 : 0;

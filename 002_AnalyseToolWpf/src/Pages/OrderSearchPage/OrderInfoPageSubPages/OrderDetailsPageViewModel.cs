@@ -134,37 +134,48 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 		{
 			IsLoading = true;
 			OrderInfoPageHelper.SetPageProgressIndicator(true);
-			// Unchanged order skips all querying, so reopening the same order keeps the loaded
-			// model, filters and integration list as they are.
-			if (order != _order)
+			try
 			{
-				Model = null;
-				IntegrationGridFilterSet.ClearAllFilters(true);
-				OrderInfo orderInfo = await new Query(default(CancellationToken)).GetOrderInfo(order);
-				ArrayResult<OrderStep> steps = await new Query(default(CancellationToken)).GetOrderOperationFlow(order);
-				ArrayResult<OrderIntegration> integrations = await new Query(default(CancellationToken)).GetOrderAllIntegrations(order);
-				InitData(orderInfo, steps?.Values?.ToList(), integrations?.Values?.ToList());
-				// After a new order loads, the list must show all integrations: if type 0 is
-				// already selected the setter would return early, so reload directly; otherwise
-				// setting 0 triggers the reload through the setter.
-				switch (SelectedIntegrationType)
+				// Unchanged order skips all querying, so reopening the same order keeps the loaded
+				// model, filters and integration list as they are.
+				if (order != _order)
 				{
-				case 0:
-					IntegrationsChanged();
-					break;
-				case 1:
-					SelectedIntegrationType = 0;
-					break;
-				default:
-					SelectedIntegrationType = 0;
-					break;
+					Model = null;
+					Integrations = null;
+					IntegrationGridFilterSet.ClearAllFilters(true);
+					OrderInfo orderInfo = await new Query(default(CancellationToken)).GetOrderInfo(order);
+					ArrayResult<OrderStep> steps = await new Query(default(CancellationToken)).GetOrderOperationFlow(order);
+					ArrayResult<OrderIntegration> integrations = await new Query(default(CancellationToken)).GetOrderAllIntegrations(order);
+					InitData(orderInfo, steps?.Values?.ToList(), integrations?.Values?.ToList());
+					// After a new order loads, the list must show all integrations: if type 0 is
+					// already selected the setter would return early, so reload directly; otherwise
+					// setting 0 triggers the reload through the setter.
+					switch (SelectedIntegrationType)
+					{
+					case 0:
+						IntegrationsChanged();
+						break;
+					case 1:
+						SelectedIntegrationType = 0;
+						break;
+					default:
+						SelectedIntegrationType = 0;
+						break;
+					}
+					// Stored only after a successful load; if a query throws, the error is logged and the
+					// next call retries the same order.
+					_order = order;
 				}
-				// Stored only after a successful load; if a query throws, the flags below are not
-				// reset and the next call retries the same order.
-				_order = order;
 			}
-			IsLoading = false;
-			OrderInfoPageHelper.SetPageProgressIndicator(false);
+			catch (Exception ex)
+			{
+				AnalyseToolLogger.For("App").Error("OrderDetails", ex.Message, null);
+			}
+			finally
+			{
+				IsLoading = false;
+				OrderInfoPageHelper.SetPageProgressIndicator(false);
+			}
 		}
 
 		public async Task RefreshDataAsync()

@@ -136,14 +136,14 @@ public class OrderInventoryPageViewModel : ViewModelBase
         RemoteGridFilterSet.RegisterDateTime("UPDATED", "UPDATED");
         RemoteGridFilterSet.QueryErrorHandler = ex => LogManager.For("App").Error("QueryFilterSet", "Filter set exception", ex);
         // The grid's filters and sort are stored so that later page changes and state switches
-        // reuse them.
+        // reuse them. They change the rows, so the reload starts again from page 1.
         RemoteGridFilterSet.ExecuteQueryAsync = async (filters, orderBy) =>
         {
             OrderBy = orderBy;
             // Copied so the state filters added during a reload never end up in the stored grid
             // filters.
             Filters = [..filters];
-            await ReloadPageAsync();
+            await ReloadPageAsync(true);
         };
         
         #region _Commands
@@ -364,13 +364,35 @@ public class OrderInventoryPageViewModel : ViewModelBase
             _cts = new CancellationTokenSource();
             _queryBase = new Query(_cts.Token);
         
-            // Waits briefly so the cancelled call can unwind first. The bar is set again because
-            // that call's own cleanup may have hidden it in the meantime.
+            // Waits briefly so the cancelled call can unwind first. A newer reload started in the
+            // meantime runs in this one's place. The bar is set again as before; a cancelled call
+            // no longer hides it.
+            var cts = _cts;
             await Task.Delay(100);
+            if (cts.IsCancellationRequested) return;
             LoadingBar = true;
         }
         
-        var (total, result) = await _queryBase.GetOrderInventoryPageAsync(_order, filters, page, OrderBy);
+        var token = _cts.Token;
+        int total = 0;
+        ArrayResult<OrderInventoryUnit>? result = null;
+        try
+        {
+            (total, result) = await _queryBase.GetOrderInventoryPageAsync(_order, filters, page, OrderBy);
+        }
+        catch (OperationCanceledException)
+        {
+            // A newer reload cancelled this one and shows its own page.
+            return;
+        }
+        catch (Exception ex)
+        {
+            // A failed query shows as the library's failed result does: no rows, a total of 0.
+            LogManager.For("App").Error("OrderInventory", ex.Message, ex);
+        }
+        
+        // A newer reload started while this query ran, so its rows are stale.
+        if (token.IsCancellationRequested) return;
         
         Page.TotalRows = total;
         

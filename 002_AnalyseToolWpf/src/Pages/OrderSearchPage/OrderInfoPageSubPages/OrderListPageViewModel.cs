@@ -122,9 +122,9 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
             if (orderInfo.Terminated != null) LocationType = OrderInfoLocationType.Terminated;
             if (orderInfo.IsHistory) LocationType = OrderInfoLocationType.History;
 
-            // Unlike InitialTotalQty, nulls are not defaulted per term: one null quantity makes
-            // CurrentQty 0, which in turn makes Fpy 0.
-            CurrentQty = (orderInfo.QtyTotal + orderInfo.QtyReceived - orderInfo.QtyRemoved) ?? 0;
+            // Like InitialTotalQty, each term is defaulted on its own, so a null received or
+            // removed count counts as 0 and CurrentQty stays the total.
+            CurrentQty = (orderInfo.QtyTotal ?? 0) + (orderInfo.QtyReceived ?? 0) - (orderInfo.QtyRemoved ?? 0);
             // The guard keeps a zero or negative quantity out of the divisor. Example: CurrentQty
             // 200, loss 10 gives 95.0; a loss above CurrentQty gives a negative value.
             Fpy = CurrentQty <= 0 ? 0.0 : ((CurrentQty - (orderInfo.QtyLoss ?? 0)) / (double)CurrentQty) * 100.0; ;
@@ -258,14 +258,14 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                 LogManager.For("App").Error("QueryFilterSet", $"Filter set exception", ex);
             };
 
-            // Stores the grid's filters and sort order, then reloads without resetting the page
-            // index.
+            // Stores the grid's filters and sort order, then reloads from page 1, as the result set
+            // changes.
             RowsFilterSet.ExecuteQueryAsync = async (IReadOnlyList<QueryFilter> filters, QueryOrder orderBy) =>
             {
                 OrderBy = orderBy;
                 Filters = filters.ToList();
 
-                await ReloadPageAsync(false);
+                await ReloadPageAsync(true);
             };
 
             SearchBarTextClearCommand = new RelayCommand(async p =>
@@ -423,14 +423,39 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                 _queryBase = new Query(_cts.Token);
 
                 // small delay so the previous task can observe cancellation
+                var cts = _cts;
                 await Task.Delay(100);
+
+                // A newer reload started during the delay and runs in this one's place.
+                if (cts.IsCancellationRequested)
+                    return;
                 
-                // If the earlier reload completes during the delay, it clears LoadingBar, so it is
-                // set again here.
+                // Set again as before; a cancelled earlier reload no longer clears it.
                 LoadingBar = true;
             }
 
-            (int totalRows, ArrayResult<OrderInfo>? serviceModels) = await _queryBase.GetOrderInfoPageAsync(filters, pageModel, OrderBy, locator);
+            var token = _cts.Token;
+            int totalRows = 0;
+            ArrayResult<OrderInfo>? serviceModels = null;
+            try
+            {
+                (totalRows, serviceModels) = await _queryBase.GetOrderInfoPageAsync(filters, pageModel, OrderBy, locator);
+            }
+            catch (OperationCanceledException)
+            {
+                // A newer reload cancelled this one and shows its own page.
+                return;
+            }
+            catch (Exception ex)
+            {
+                // A failed query shows as the library's failed result does: no rows, a total of 0.
+                LogManager.For("App").Error("OrderList", ex.Message, ex);
+            }
+
+            // A newer reload started while this query ran, so its rows are stale.
+            if (token.IsCancellationRequested)
+                return;
+
             Page.TotalRows = totalRows;
 
             TotalResultString = $"{totalRows}";

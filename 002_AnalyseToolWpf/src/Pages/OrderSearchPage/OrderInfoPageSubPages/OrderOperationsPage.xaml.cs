@@ -1,6 +1,7 @@
 using AnalyseToolQueryExtension;
 using AnalyseToolQueryExtension.Objects;
 using AnalyseToolWpf.DataObjects;
+using AnalyseToolWpf.Logging;
 using AnalyseToolWpf.Services;
 using GraphX.Common.Enums;
 using GraphX.Controls;
@@ -155,42 +156,53 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
         {
             LoadingBar = true;
             OrderInfoPageHelper.SetPageProgressIndicator(true);
-            if (_order != order)
+            try
             {
-                DataVertices.Clear();
-                DataEdges.Clear();
-                var steps = await new Query().GetOrderOperationFlow(order);
-                var wipIntegrations = await new Query().GetOrderAllIntegrations(order);
-                var mat = await new Query().GetOrderMaterial(order);
-                var bomIntegrations = await new Query().GetOrderBomIntegrations(mat.Value);
-                // The type test also fails on null. A missing or empty step list leaves both lists
-                // empty, the order is not recorded, and the next call queries again.
-                if (steps.Values is List<OrderStep> && steps.Values.Count > 0)
+                if (_order != order)
                 {
-                    // Null counts show as "0" and a null StepIndex becomes 0. A step is flagged
-                    // for WIP or BOM when any integration names its StepId.
-                    foreach (DataVertex dv in steps.Values.Select(step => new DataVertex { StepId = step.StepId, StepName = step.StepName, FinishedCount = step.QtyYieldTotal?.ToString() ?? "0", IsVirtual = step.IsOptionalStep, StartedCount = step.QtyProcessStart?.ToString() ?? "0", StepIndex = step.StepIndex ?? default, StepBase = step, WorkCenter = step.Equipment, WipIntegrations = wipIntegrations.Values.Find(x => x.ProcessStep == step.StepId) != null, BomIntegrations = bomIntegrations.Values.Find(x => x.ProcessStep == step.StepId) != null }))
+                    DataVertices.Clear();
+                    DataEdges.Clear();
+                    var steps = await new Query().GetOrderOperationFlow(order);
+                    var wipIntegrations = await new Query().GetOrderAllIntegrations(order);
+                    var mat = await new Query().GetOrderMaterial(order);
+                    var bomIntegrations = await new Query().GetOrderBomIntegrations(mat.Value);
+                    // The type test also fails on null. A missing or empty step list leaves both lists
+                    // empty, the order is not recorded, and the next call queries again.
+                    if (steps.Values is List<OrderStep> && steps.Values.Count > 0)
                     {
-                        dv.LineIcon = dv.AutoLineIcon();
-                        DataVertices.Add(dv);
-                    }
-                    // YieldAndFail and zero flow types get no edge. Each flow links to the first
-                    // vertex whose StepIndex equals NextStep, so NextStep 3 joins the vertex with
-                    // StepIndex 3. Yield is green, Fail is red, and any other type is yellow.
-                    foreach (DataEdge de in DataVertices.SelectMany(vertex => vertex.StepBase.Flow.OrderByDescending(x => x.NextStep).Where(flow => flow.FlowType != OrderStepFlowType.YieldAndFail && flow.FlowType != 0).Select(flow => new DataEdge(vertex, DataVertices.Find(x => x.StepIndex == flow.NextStep), 1) { Brush = flow.FlowType == OrderStepFlowType.Yield ? Brushes.LimeGreen : flow.FlowType == OrderStepFlowType.Fail ? Brushes.Red : Brushes.Yellow })))
-                    {
-                        DataEdges.Add(de);
+                        // Null counts show as "0" and a null StepIndex becomes 0. A step is flagged
+                        // for WIP or BOM when any integration names its StepId.
+                        foreach (DataVertex dv in steps.Values.Select(step => new DataVertex { StepId = step.StepId, StepName = step.StepName, FinishedCount = step.QtyYieldTotal?.ToString() ?? "0", IsVirtual = step.IsOptionalStep, StartedCount = step.QtyProcessStart?.ToString() ?? "0", StepIndex = step.StepIndex ?? default, StepBase = step, WorkCenter = step.Equipment, WipIntegrations = wipIntegrations.Values.Find(x => x.ProcessStep == step.StepId) != null, BomIntegrations = bomIntegrations.Values.Find(x => x.ProcessStep == step.StepId) != null }))
+                        {
+                            dv.LineIcon = dv.AutoLineIcon();
+                            DataVertices.Add(dv);
+                        }
+                        // YieldAndFail and zero flow types get no edge. Each flow links to the first
+                        // vertex whose StepIndex equals NextStep, so NextStep 3 joins the vertex with
+                        // StepIndex 3. Yield is green, Fail is red, and any other type is yellow.
+                        foreach (DataEdge de in DataVertices.SelectMany(vertex => vertex.StepBase.Flow.OrderByDescending(x => x.NextStep).Where(flow => flow.FlowType != OrderStepFlowType.YieldAndFail && flow.FlowType != 0).Select(flow => new DataEdge(vertex, DataVertices.Find(x => x.StepIndex == flow.NextStep), 1) { Brush = flow.FlowType == OrderStepFlowType.Yield ? Brushes.LimeGreen : flow.FlowType == OrderStepFlowType.Fail ? Brushes.Red : Brushes.Yellow })))
+                        {
+                            DataEdges.Add(de);
 
+                        }
+                        _order = order;
                     }
-                    _order = order;
+                    // This is raised even when no steps came back, so the page redraws with the
+                    // cleared lists.
+                    InitGraph?.Invoke(this, EventArgs.Empty);
+
                 }
-                // This is raised even when no steps came back, so the page redraws with the
-                // cleared lists.
-                InitGraph?.Invoke(this, EventArgs.Empty);
-
             }
-            OrderInfoPageHelper.SetPageProgressIndicator(false);
-            LoadingBar = false;
+            catch (Exception ex)
+            {
+                LogManager.For("App").Error("OrderOperations", ex.Message, ex);
+            }
+            finally
+            {
+                // Reset on every path, so a failed query does not leave the page loading.
+                OrderInfoPageHelper.SetPageProgressIndicator(false);
+                LoadingBar = false;
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using AnalyseToolQueryExtension;
 using AnalyseToolQueryExtension.Objects;
 using AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Core.Enums;
 using AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.RemoteAdapters;
+using AnalyseToolWpf.Logging;
 using AnalyseToolWpf.Services;
 using System;
 using System.Collections.Generic;
@@ -253,7 +254,8 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.PopUp
                 _cts.Cancel();
             }
             _cts = new CancellationTokenSource();
-            _queryBase = new AnalyseToolQueryExtension.Query(_cts.Token);
+            var token = _cts.Token;
+            _queryBase = new AnalyseToolQueryExtension.Query(token);
             // The four column filters are joined with OR: a row matches when any one column
             // matches the text in the chosen mode, ignoring case.
             QueryFilter[]? filters =
@@ -309,7 +311,23 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.PopUp
                 PageIndex = 1
             };
 
-            var src = await _queryBase.GetOrderInfoPageAsync(filters, page, order, GetLocator());
+            (int count, ArrayResult<OrderInfo>? res) src = default;
+            try
+            {
+                src = await _queryBase.GetOrderInfoPageAsync(filters, page, order, GetLocator());
+            }
+            catch (OperationCanceledException)
+            {
+                // A newer preview cancelled this one and shows its own rows.
+                return;
+            }
+            catch (Exception ex)
+            {
+                // A failed query reads as the library's failed result does: no rows.
+                LogManager.For("App").Error("OrderSearchBar", ex.Message, ex);
+            }
+            // A newer preview started while this query ran, so its rows are stale.
+            if (token.IsCancellationRequested) return;
             // A missing Item2 or Values gives null here, which is handled like an empty result.
             var preview = src.Item2?.Values?.Select(x => new OrderSearchPreviewInfoViewModel(x)).ToList();
             // An empty result only collapses the popup. PreviewOrders keeps the previous rows, so
