@@ -52,6 +52,13 @@ public class ExportTests
     }
 
     [Fact]
+    public void CsvBeforeAnyDataGivesAnEmptyPreview()
+    {
+        var model = new DataGridExportPopUpViewModel { SelectedFormat = "CSV" };
+        Assert.Equal("", model.PreviewText);
+    }
+
+    [Fact]
     public void PreviewShowsTenRowsAndTheExportAll()
     {
         var model = Export(12);

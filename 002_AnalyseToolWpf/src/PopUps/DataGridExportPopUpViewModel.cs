@@ -401,16 +401,16 @@ public class DataGridExportPopUpViewModel : ViewModelBase
 
         ColumnNames = columnOptions != null
             ? columns.FindAll(x => columnOptions?.FirstOrDefault(y => y.TargetName == x.Header?.ToString() || y.TargetIndex == x.DisplayIndex)?.Viewable ?? true
-                ).Select(column => columnOptions?.FirstOrDefault(x => x.TargetName == column.Header?.ToString() ||  x.TargetIndex == column.DisplayIndex) ?? new ExportColumnOption(column.Header.ToString() ?? string.Empty, viewable: true)).ToList()
-            : columns.Select(column => new ExportColumnOption(column.Header.ToString() ?? string.Empty, viewable: true)).ToList();
-        // The placeholder is the blank new-item row of the grid, so it is not exported. Only bound
-        // columns yield a cell, read through their binding path, so a row can have fewer cells
-        // than ColumnNames has entries. Interpolation turns a null value into "".
+                ).Select(column => columnOptions?.FirstOrDefault(x => x.TargetName == column.Header?.ToString() ||  x.TargetIndex == column.DisplayIndex) ?? new ExportColumnOption(column.Header?.ToString() ?? string.Empty, viewable: true)).ToList()
+            : columns.Select(column => new ExportColumnOption(column.Header?.ToString() ?? string.Empty, viewable: true)).ToList();
+        // The placeholder is the blank new-item row of the grid, so it is not exported. Bound
+        // columns are read through their binding path; other columns give an empty cell, so each
+        // row has one cell per entry of ColumnNames. Interpolation turns a null value into "".
         var data = dataGrid.Items.Cast<object>()
             .Where(row => row != CollectionView.NewItemPlaceholder)
             .Select(row => columns.FindAll(x => columnOptions?.FirstOrDefault(y => y.TargetName == x.Header?.ToString() || y.TargetIndex == x.DisplayIndex)?.Viewable ?? true)
-                .Select(t => (t as DataGridBoundColumn)?.Binding)
-                .OfType<Binding>().Select(binding => binding.Path.Path)
+                .Select(t => (t as DataGridBoundColumn)?.Binding as Binding)
+                .Select(binding => binding?.Path?.Path)
                 .Select(propertyName => PropertyPathReader.GetValue(row, propertyName))
                 .Select(value => $"{value}")
                 .ToList())
@@ -516,7 +516,7 @@ public class DataGridExportPopUpViewModel : ViewModelBase
 
                 for (var i = 0; i < rowLimit; i++)
                 {
-                    if (i >= Values.Count) break;
+                    if (Values == null || i >= Values.Count) break;
 
                     previewText += string.Join(SplitChar, Values[i]) + Environment.NewLine;
                 }

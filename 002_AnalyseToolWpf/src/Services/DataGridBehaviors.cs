@@ -48,10 +48,11 @@ public static class DataGridBehaviors
 
         // Sor elemének megtalálása a kattintott DataGridRow-ból
         DependencyObject? dep = e.OriginalSource as DependencyObject;
-        // Walk up from the clicked element to its row; headers and empty space find none.
+        // Walk up from the clicked element to its row; headers and empty space find none. A text
+        // element such as a Run is no Visual, so its parent is the logical one.
         while (dep != null && dep is not DataGridRow)
         {
-            dep = VisualTreeHelper.GetParent(dep);
+            dep = dep is Visual ? VisualTreeHelper.GetParent(dep) : LogicalTreeHelper.GetParent(dep);
         }
 
         if (dep is not DataGridRow row) return;
@@ -80,39 +81,41 @@ public static class DataGridBehaviors
 
         if (e.NewValue is not bool enable) return;
 
+        // The handler is removed first, so false detaches it and true keeps a single one.
+        dg.PreviewMouseRightButtonUp -= DataGrid_PreviewMouseRightButtonUp;
         if (enable)
+            dg.PreviewMouseRightButtonUp += DataGrid_PreviewMouseRightButtonUp;
+    }
+
+    private static void DataGrid_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs de)
+    {
+        var dg = (DataGrid)sender;
+        // Deferred so the click finishes before the cell is read.
+        dg.Dispatcher.InvokeAsync(new Action(() =>
         {
-            // A lambda that is never removed; setting this to false later does not detach it, and
-            // true again adds a second one.
-            dg.PreviewMouseRightButtonUp += (s, de) =>
+            // A kattintott cella megkeresése (a text element such as a Run is no Visual, so its
+            // parent is the logical one)
+            DependencyObject? dep = (DependencyObject)de.OriginalSource;
+            while (dep != null && dep is not DataGridCell)
             {
-                // Deferred so the click finishes before the cell is read.
-                dg.Dispatcher.InvokeAsync(new Action(() =>
-                {
-                    // A kattintott cella megkeresése
-                    DependencyObject? dep = (DependencyObject)de.OriginalSource;
-                    while (dep != null && dep is not DataGridCell)
-                    {
-                        dep = VisualTreeHelper.GetParent(dep);
-                    }
-                    if (dep is not DataGridCell cell) return;
+                dep = dep is Visual ? VisualTreeHelper.GetParent(dep) : LogicalTreeHelper.GetParent(dep);
+            }
+            if (dep is not DataGridCell cell) return;
 
-                    // Ne módosítsuk a kijelölést, csak a vágólapra tegyük a tartalmat
-                    if (cell.Content is not TextBlock tb) return;
-                    var clientText = tb.Text;
+            // Ne módosítsuk a kijelölést, csak a vágólapra tegyük a tartalmat
+            if (cell.Content is not TextBlock tb) return;
+            var clientText = tb.Text;
 
-                    // The text is copied even when empty; the notice is shown only for non-blank
-                    // text.
-                    Clipboard.SetText(clientText);
-                    if (!string.IsNullOrWhiteSpace(clientText))
-                    {
-                        SnackBarHelper.ShowSnackBar("CopyBehavior", 
-                                                    CodingSeb.Localization.Loc.Tr("App.SnackBar.ClipboardSet", "Vágólapra másolva") + " : " + clientText, 
-                                                    SnackBarMessageType.Info);
-                    }
-                }));
-            };
-        }
+            // The text is copied even when empty; the notice is shown only for non-blank
+            // text.
+            Clipboard.SetText(clientText);
+            if (!string.IsNullOrWhiteSpace(clientText))
+            {
+                SnackBarHelper.ShowSnackBar("CopyBehavior", 
+                                            CodingSeb.Localization.Loc.Tr("App.SnackBar.ClipboardSet", "Vágólapra másolva") + " : " + clientText, 
+                                            SnackBarMessageType.Info);
+            }
+        }));
     }
     #endregion Right button copy text to clipboard
 

@@ -112,9 +112,9 @@ namespace AnalyseToolWpf.Services
             // With DisableOnCanExecuteFalse left false, the command's state never changes
             // IsEnabled.
             if (!GetDisableOnCanExecuteFalse(tb)) return;
-            // The current text is passed as the parameter, so CanExecute may depend on what has
-            // been typed.
-            bool enabled = command.CanExecute(tb.Text);
+            // No text is passed: a box disabled for its own text could never be typed into again.
+            // The text is checked when Enter is pressed.
+            bool enabled = command.CanExecute(null);
             tb.IsEnabled = enabled;
         }
 
@@ -126,8 +126,8 @@ namespace AnalyseToolWpf.Services
             var command = GetEnterCommand(tb);
             if (command == null) return;
 
-            // Each edit re-evaluates CanExecute with the new text, because the command itself may
-            // not raise CanExecuteChanged when the text changes.
+            // Each edit re-evaluates CanExecute, because the command itself may not raise
+            // CanExecuteChanged when its state changes.
             UpdateIsEnabled(tb, command);
         }
 
@@ -188,29 +188,30 @@ namespace AnalyseToolWpf.Services
             if (d is not TextBox tb) return;
             if (e.NewValue is not bool isEnabled) return;
 
-            // Only the change to true does anything, and each such change adds another handler, so
-            // toggling true repeatedly copies more than once per click.
+            // The handler is removed first, so false detaches it and true keeps a single one.
+            tb.PreviewMouseRightButtonUp -= TextBox_PreviewMouseRightButtonUp;
             if (isEnabled)
-            {
-                tb.PreviewMouseRightButtonUp += (_, _) =>
-                {
-                    // The copy is queued on the dispatcher, so it runs after the current mouse
-                    // event has finished.
-                    tb.Dispatcher.InvokeAsync(() =>
-                    {
-                        Clipboard.SetText(tb.Text);
+                tb.PreviewMouseRightButtonUp += TextBox_PreviewMouseRightButtonUp;
+        }
 
-                        // Empty or whitespace text is still written to the clipboard; it only
-                        // skips the notice.
-                        if (!string.IsNullOrWhiteSpace(tb.Text))
-                        {
-                            // The untranslated second argument is used when the key has no
-                            // translation.
-                            SnackBarHelper.ShowSnackBar("CopyBehavior", Tr("App.SnackBar.ClipboardSet", "Vágólapra másolva") + " : " + tb.Text, SnackBarMessageType.Info);
-                        }
-                    });
-                };
-            }
+        private static void TextBox_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            var tb = (TextBox)sender;
+            // The copy is queued on the dispatcher, so it runs after the current mouse
+            // event has finished.
+            tb.Dispatcher.InvokeAsync(() =>
+            {
+                Clipboard.SetText(tb.Text);
+
+                // Empty or whitespace text is still written to the clipboard; it only
+                // skips the notice.
+                if (!string.IsNullOrWhiteSpace(tb.Text))
+                {
+                    // The untranslated second argument is used when the key has no
+                    // translation.
+                    SnackBarHelper.ShowSnackBar("CopyBehavior", Tr("App.SnackBar.ClipboardSet", "Vágólapra másolva") + " : " + tb.Text, SnackBarMessageType.Info);
+                }
+            });
         }
 
     }

@@ -90,8 +90,9 @@ public static class VisualTreeHelpers
                 var transform = container.TransformToAncestor(scrollViewer);
                 var point = transform.Transform(new Point(0, 0));
 
-                // Horizontal scroll
-                scrollViewer.ScrollToHorizontalOffset(point.X);
+                // Horizontal scroll; the point is relative to the viewport, so it is added to the
+                // current offset.
+                scrollViewer.ScrollToHorizontalOffset(scrollViewer.HorizontalOffset + point.X);
             }
         }), System.Windows.Threading.DispatcherPriority.Background);
     }

@@ -169,12 +169,15 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Behaviors {
         /// <summary>
         /// This runs for every attached property set on a grid or a column. Only grids are handled,
         /// so a change to a column property does not re-run Apply by itself. Each handler is
-        /// removed before it is added, so it stays attached once.
+        /// removed before it is added, so it stays attached once. The ItemsSource descriptor holds
+        /// the grid strongly, so its handler is removed on Unloaded and added again on Loaded.
         /// </summary>
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             if (d is DataGrid grid) {
                 grid.Loaded -= GridOnLoaded;
                 grid.Loaded += GridOnLoaded;
+                grid.Unloaded -= GridOnUnloaded;
+                grid.Unloaded += GridOnUnloaded;
 
                 var descriptor = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
                 descriptor.RemoveValueChanged(grid, GridOnItemsSourceChanged);
@@ -186,9 +189,16 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Behaviors {
             }
         }
 
+        // Goes through OnChanged so the ItemsSource handler that Unloaded removed is added again.
         private static void GridOnLoaded(object sender, RoutedEventArgs e) {
             if (sender is DataGrid grid)
-                Apply(grid);
+                OnChanged(grid, default);
+        }
+
+        private static void GridOnUnloaded(object sender, RoutedEventArgs e) {
+            if (sender is DataGrid grid)
+                DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid))
+                    .RemoveValueChanged(grid, GridOnItemsSourceChanged);
         }
 
         private static void GridOnItemsSourceChanged(object? sender, System.EventArgs e) {

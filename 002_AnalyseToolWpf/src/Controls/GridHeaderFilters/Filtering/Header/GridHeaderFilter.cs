@@ -93,7 +93,8 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Header
             _set = set;
             Key = key;
             // Set before the filter and binding fields are assigned; RefreshHeader at the end of
-            // the constructor overwrites it, with the fallback when no binding is given.
+            // the constructor overwrites it, with the fallback when no binding is given (the header
+            // content itself when no fallback is given).
             HeaderContent = headerContent;
             _filter = filter;
             // Filtering needs a filter instance, so a missing filter turns filtering off even when
@@ -175,7 +176,7 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Header
             }
 
             _headerBinding = headerBinding;
-            _headerFallback = headerFallback;
+            _headerFallback = headerFallback ?? headerContent;
             RefreshHeader();
         }
 
