@@ -235,7 +235,7 @@ public partial class ListSearchPage : UserControl
         DependencyObject? dep = e.OriginalSource as DependencyObject;
         while (dep != null && !(dep is DataGridRow))
         {
-            dep = VisualTreeHelper.GetParent(dep);
+            dep = dep is Visual ? VisualTreeHelper.GetParent(dep) : LogicalTreeHelper.GetParent(dep);
         }
         // The unit opened is the selected item, not necessarily the row that was found.
         if (dep is DataGridRow row && ListReturnDataGrid.SelectedItem is UnitInfoViewModel info)
@@ -251,7 +251,7 @@ public partial class ListSearchPage : UserControl
         // Keressük fel a szülő elemeket, amíg el nem érjük a DataGridCell-t
         while (dep != null && !(dep is DataGridCell))
         {
-            dep = VisualTreeHelper.GetParent(dep);
+            dep = dep is Visual ? VisualTreeHelper.GetParent(dep) : LogicalTreeHelper.GetParent(dep);
         }
 
         if (dep is DataGridCell cell)

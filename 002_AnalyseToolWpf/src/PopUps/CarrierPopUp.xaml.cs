@@ -91,7 +91,7 @@ public partial class CarrierPopUp
         {
             // Walks up from the clicked element so double-clicks on headers, scrollbars or empty
             // space, which have no row ancestor, do nothing.
-            originalSource = VisualTreeHelper.GetParent(originalSource);
+            originalSource = originalSource is Visual ? VisualTreeHelper.GetParent(originalSource) : LogicalTreeHelper.GetParent(originalSource);
         }
 
         // If a DataGridRow was found, handle the double-click
@@ -118,7 +118,7 @@ public partial class CarrierPopUp
         while (source != null && source is not DataGridCell)
         {
             // Climbs to the cell so a right click anywhere inside it copies the whole cell text.
-            source = VisualTreeHelper.GetParent(source);
+            source = source is Visual ? VisualTreeHelper.GetParent(source) : LogicalTreeHelper.GetParent(source);
         }
 
         // Ha DataGridCell-re akadtunk

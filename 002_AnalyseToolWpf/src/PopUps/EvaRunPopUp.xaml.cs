@@ -90,7 +90,7 @@ public partial class EvaRunPopUp
         // The right-click source can be any visual inside a cell, such as a TextBlock or a Border.
         // Walk up the tree to the cell, or stop at null if the click was outside any cell.
         while (dep != null && !(dep is System.Windows.Controls.DataGridCell))
-            dep = System.Windows.Media.VisualTreeHelper.GetParent(dep);
+            dep = dep is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(dep) : System.Windows.LogicalTreeHelper.GetParent(dep);
         
         if (dep is not System.Windows.Controls.DataGridCell cell) return;
         // Only cells whose content is a TextBlock can be copied. Template or checkbox cells are

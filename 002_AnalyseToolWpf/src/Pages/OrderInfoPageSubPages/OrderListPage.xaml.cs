@@ -31,7 +31,7 @@ namespace AnalyseToolWpf.Pages.OrderInfoPageSubPages
             // visual tree to the cell. Clicks on headers or empty grid space reach null and
             // return.
             while (elementUnderMouse != null && !(elementUnderMouse is DataGridCell))
-                elementUnderMouse = VisualTreeHelper.GetParent(elementUnderMouse);
+                elementUnderMouse = elementUnderMouse is Visual ? VisualTreeHelper.GetParent(elementUnderMouse) : LogicalTreeHelper.GetParent(elementUnderMouse);
 
             var clickedCell = elementUnderMouse as DataGridCell;
             if (clickedCell == null) return;
@@ -60,7 +60,7 @@ namespace AnalyseToolWpf.Pages.OrderInfoPageSubPages
         {
             var elementUnderMouse = e.OriginalSource as DependencyObject;
             while (elementUnderMouse != null && !(elementUnderMouse is DataGridRow))
-                elementUnderMouse = VisualTreeHelper.GetParent(elementUnderMouse);
+                elementUnderMouse = elementUnderMouse is Visual ? VisualTreeHelper.GetParent(elementUnderMouse) : LogicalTreeHelper.GetParent(elementUnderMouse);
 
 			// The row check keeps double-clicks on headers or scrollbars from navigating. The
 			// order itself comes from the grid's SelectedItem, not from the row under the pointer.

@@ -24,7 +24,7 @@ public partial class OrderInventoryPage : UserControl
 		// Walk up from the clicked element to its row; clicks on headers or empty space find no
 		// row.
 		while (parent != null && !(parent is DataGridRow))
-			parent = System.Windows.Media.VisualTreeHelper.GetParent(parent);
+			parent = parent is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(parent) : System.Windows.LogicalTreeHelper.GetParent(parent);
 
 		if (parent is DataGridRow row)
 		{

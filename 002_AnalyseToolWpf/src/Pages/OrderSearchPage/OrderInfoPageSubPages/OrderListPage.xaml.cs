@@ -27,7 +27,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                 if (row is DataGridRow)
                     break; //Found
                 
-                row = VisualTreeHelper.GetParent(row);
+                row = row is Visual ? VisualTreeHelper.GetParent(row) : LogicalTreeHelper.GetParent(row);
             }
 
             if (row is DataGridRow dataRow)

@@ -40,7 +40,7 @@ public partial class CarrierPopUp
         // OriginalSource is usually an element inside the cell, so the visual tree is walked up
         // until a DataGridCell or the root is reached.
         while (current != null && current is not DataGridCell)
-            current = VisualTreeHelper.GetParent(current);
+            current = current is Visual ? VisualTreeHelper.GetParent(current) : LogicalTreeHelper.GetParent(current);
 
         if (current is not DataGridCell cell) return;
 

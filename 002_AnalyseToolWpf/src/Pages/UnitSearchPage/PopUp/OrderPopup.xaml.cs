@@ -436,7 +436,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
             // Walks up the visual tree from the clicked element to its row, so clicks on cell
             // content also count.
             while (t != null && !(t is DataGridRow))
-                t = System.Windows.Media.VisualTreeHelper.GetParent(t);
+                t = t is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(t) : System.Windows.LogicalTreeHelper.GetParent(t);
 
             if (t is DataGridRow row && InventoryDataGrid.SelectedItem is OrderInventoryUnit unit)
             {
@@ -453,7 +453,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
 
             while (d != null && !(d is DataGridCell))
             {
-                d = VisualTreeHelper.GetParent(d);
+                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
             }
 
             if (d is DataGridCell dataGridCell && dataGridCell.Content is TextBlock tb)
