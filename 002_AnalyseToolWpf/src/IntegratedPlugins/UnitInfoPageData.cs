@@ -100,6 +100,8 @@ namespace AnalyseToolWpf.IntegratedPlugins
                         Console.WriteLine(ex.Message);
                         if (token == _searchCancellationTokenSource.Token)
                         {
+                            // The page stays empty, so the failure is told in the snackbar.
+                            dp.Dispatcher.Invoke(() => StaticSettings.InvokeSnackBar("Hiba a lekérdezés közben : " + ex.Message));
                             this.IsWorkingOn = false;
                             dp.Dispatcher.Invoke(() => dp.SetLoading(false));
                         }

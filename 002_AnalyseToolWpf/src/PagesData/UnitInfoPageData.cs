@@ -110,6 +110,8 @@ namespace AnalyseToolWpf.PagesData
                     Console.WriteLine(ex.Message);
                     if (token == _searchCancellationTokenSource.Token)
                     {
+                        // The page stays empty, so the failure is told in the snackbar.
+                        dp.Dispatcher.Invoke(() => StaticSettings.InvokeSnackBar("Hiba a lekérdezés közben : " + ex.Message));
                         IsWorkingOn = false;
                         dp.Dispatcher.Invoke(() => dp.SetLoading(false));
                     }
