@@ -108,15 +108,12 @@ namespace AnalyseToolWpf.Logging
         /// </summary>
         public static void FlushAndShutdown()
         {
-            LogConfig cfg;
-            lock (_lock) cfg = _cfg;
-
             // All sinks flush before any shuts down, so the file queue drains before adding is
             // closed.
-            foreach (var s in cfg.Sinks)
-            {
-                try { s.Flush(); } catch { }
-            }
+            Flush();
+
+            LogConfig cfg;
+            lock (_lock) cfg = _cfg;
 
             foreach (var s in cfg.Sinks)
             {
