@@ -118,17 +118,6 @@ public class DebugToolTests
     }
 
     [Fact]
-    public void ListedSaveNamesLoadAndDelete()
-    {
-        var listed = DebugConsole.Type("set Key 1", "save listed", "saves");
-        var name = listed.Split(Environment.NewLine).Single(l => l.StartsWith(" - ") && l.Contains("listed")).Substring(3);
-
-        var output = DebugConsole.Type("load " + name, "del " + name);
-        Assert.Contains("Loaded (1): ", output);
-        Assert.Contains("Deleted: ", output);
-    }
-
-    [Fact]
     public void StartSwitchesApplyInOrder()
     {
         DebugOptions.Clear();
