@@ -244,6 +244,7 @@ namespace AnalyseToolQueryExtension
                             subRtn.RecordStatus = reader["Status"].ToString();
                             subRtn.AnalyzeUser = reader["FullName2"].ToString();
                             subRtn.AnalyzeDate = !reader.IsDBNull(reader.GetOrdinal("Date2")) ? reader.GetDateTime(reader.GetOrdinal("Date2")) : default(DateTime?);
+                            subRtn.AnalyzeStation = reader["CauserStation"].ToString();
                             subRtn.AnalyzeStatus = reader["Status2"].ToString();
                             subRtn.AnalyzeState = reader["AnalyzeState"].ToString();
                             subRtn.AnalyzeDescription = reader["Message"].ToString();

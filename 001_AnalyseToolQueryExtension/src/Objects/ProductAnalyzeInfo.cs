@@ -15,6 +15,7 @@ namespace AnalyseToolQueryExtension.Objects
 
         public string AnalyzeUser { get; set; } = string.Empty;
         public DateTime? AnalyzeDate { get; set; } = null;
+        public string AnalyzeStation { get; set; } = string.Empty;
         public string AnalyzeStatus { get; set; } = string.Empty;
         public string AnalyzeState { get; set; } = string.Empty;
         public string AnalyzeDescription { get; set; } = string.Empty;

@@ -257,7 +257,7 @@ WHERE M.SAP_ID = :num
 
 -- BLS ProductAnalyseInfo
 SELECT P.FullName, P.DetectionDate, P.DetectionStation, P.DetectedFault, P.Status, P.FullName2, P.Date2,
-       P.Status2, P.AnalyzeState, P.Message
+       P.CauserStation, P.Status2, P.AnalyzeState, P.Message
 FROM dbo.ProductAnalysis P
 WHERE P.UnitId = :unitId
 ORDER BY P.DetectionDate, P.Id

@@ -673,7 +673,7 @@ public class UnitSearchPageViewModel : ViewModelBase
                 {
                     UserFullName = x.AnalyzeUser,
                     Date = x.AnalyzeDate?.ToString("yyyy-MM-dd HH:mm:ss"),
-                    Station = x.AnalyzeStatus,
+                    Station = x.AnalyzeStation,
                     Status = x.AnalyzeStatus,
                     AnalyzeState = x.AnalyzeState
                 }, 
