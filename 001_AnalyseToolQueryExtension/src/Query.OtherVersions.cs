@@ -12,7 +12,7 @@ namespace AnalyseToolQueryExtension
 {
     // Other versions of Query members, kept as they were and left out of the build
     // (see README): GetUnitInfo from Query.cs, GetOrderInventory from Query_FA.cs,
-    // and the WIP INFO / UNIT INFO regions of Query.5.cs with the methods only they call.
+    // and the WIP INFO / UNIT INFO regions of Query.Orders.cs with the methods only they call.
     public partial class Query
     {
         public async Task<UnitInfo> GetUnitInfo(string unitId)
