@@ -313,7 +313,7 @@ namespace AnalyseToolQueryExtension
                             subRtn.DetectionOperationNumber = reader["DetectionOperationNumber"].ToString();
                             subRtn.DetectionWorkCenterGroup = reader["DetectionWorkCenterGroup"].ToString();
                             subRtn.DetectedFault = reader["DetectedFault"].ToString();
-                            subRtn.DetectionParms = reader["DetectionParams"].ToString();
+                            subRtn.DetectionParams = reader["DetectionParams"].ToString();
                             subRtn.Status = reader["Status"].ToString();
                             subRtn.AnalyzeState = reader["AnalyzeState"].ToString();
                             subRtn.DetectionDate = !reader.IsDBNull(reader.GetOrdinal("DetectionDate")) ? reader.GetDateTime(reader.GetOrdinal("DetectionDate")) : default(DateTime?);

@@ -103,8 +103,8 @@ namespace AnalyseToolQueryExtension
                                 SubsetId = reader["SUBSET_ID_L"].ToString(),
 
                                 RepeatCounter = int.TryParse(reader["STEP_REPEAT_COUNTER"].ToString(), out var repeatCounter) ? repeatCounter : null as int?,
-                                QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyTotal) ? qtyTotal : null as int?,
-                                QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyStarted) ? qtyStarted : null as int?,
+                                QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyCheckIn) ? qtyCheckIn : null as int?,
+                                QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyFail) ? qtyFail : null as int?,
                                 QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield) ? qtyYield : null as int?,
                                 QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss) ? qtyLoss : null as int?,
 

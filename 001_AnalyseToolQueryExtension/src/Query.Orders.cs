@@ -26,9 +26,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new OrderIntegration { Name = "OrderIntegration" };
                         sub.Job = reader["JOB"].ToString();
@@ -71,9 +71,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new OrderIntegration { Name = "OrderIntegration" };
                         sub.Job = reader["JOB"].ToString();
@@ -114,9 +114,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new OrderLog { Name = "OrderLog" };
                         sub.Job = reader["JOB"].ToString();
@@ -158,9 +158,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteProductAnalyseQuery(async (SqlCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new OrderIntegration { Name = "OrderIntegration" };
                         sub.ProcessStep = reader["PROCESS_STEP"].ToString();
@@ -215,9 +215,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new OrderInventoryUnit { Name = "OrderInventoryUnit" };
                         sub.Job = reader["JOB"].ToString();
@@ -232,11 +232,11 @@ namespace AnalyseToolQueryExtension
                         sub.RepeatCounter = int.TryParse(reader["STEP_REPEAT_COUNTER"].ToString(), out var repeatCounter)
                             ? repeatCounter : (int?)null;
 
-                        sub.QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyTotal)
-                            ? qtyTotal : (int?)null;
+                        sub.QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyCheckIn)
+                            ? qtyCheckIn : (int?)null;
 
-                        sub.QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyStarted)
-                            ? qtyStarted : (int?)null;
+                        sub.QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyFail)
+                            ? qtyFail : (int?)null;
 
                         sub.QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield)
                             ? qtyYield : (int?)null;
@@ -300,9 +300,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    if (await reader.ReadAsync(eb))
+                    if (await reader.ReadAsync(GlobalToken))
                     {
                         rtn.Value = reader["MATERIAL"].ToString();
                     }
@@ -336,9 +336,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    if (await reader.ReadAsync(eb))
+                    if (await reader.ReadAsync(GlobalToken))
                     {
                         rtn = int.TryParse(reader[0].ToString(), out int count) ? count : (int?)null;
                     }

@@ -84,7 +84,7 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async cmd =>
                 {
-                    using OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+                    using OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
                     while (await reader.ReadAsync())
                     {
@@ -166,9 +166,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new WipInfo { Name = "WipInfo" };
                         sub.UnitId = reader["UNIT_ID_IN"].ToString();
@@ -475,9 +475,9 @@ namespace AnalyseToolQueryExtension
             {
                 analyseResults = await ExecuteProductAnalyseQuery(async (SqlCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new ProductAnalyzeInfo { Name = "ProductAnalyze" };
                         sub.UnitId = reader["UNITIDIN"].ToString();
@@ -505,9 +505,9 @@ namespace AnalyseToolQueryExtension
 
                 var analyseMatResults = await ExecuteProductAnalyseQuery(async (SqlCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var analyzeInfo = analyseResults.Values.SingleOrDefault(r =>
                         {
@@ -565,9 +565,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new BuildInfo { Name = "TestRun" };
                         sub.SetOrderId = reader["SETORDER_ID"].ToString();
@@ -615,9 +615,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         rtn.Equipment = reader["EQUIPMENT"].ToString();
                         rtn.SubDevice = reader["SUB_DEVICE"].ToString();
@@ -650,11 +650,11 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
                     var sub = new MamaInfo { Name = "MamaInfo" };
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         sub.Job = reader["JOB"].ToString();
                         sub.Upn = reader["UPN"].ToString();
@@ -773,9 +773,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new EvaInfo { Name = "EvaInfo" };
                         sub.Job = reader["JOB"].ToString();
@@ -825,9 +825,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    if (await reader.ReadAsync(eb))
+                    if (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new EvaInfo { Name = "EvaInfo" };
 
@@ -878,9 +878,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new EvaTestRunInfo { Name = "EvaTestRunResult" };
                         sub.Identity = long.TryParse(reader["IDENTITY"].ToString(), out var id) ? id : 0;
@@ -927,9 +927,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async (OracleCommand cmd) =>
                 {
-                    using var reader = await cmd.ExecuteReaderAsync(eb);
+                    using var reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    while (await reader.ReadAsync(eb))
+                    while (await reader.ReadAsync(GlobalToken))
                     {
                         var sub = new EvaTestRunInfo { Name = "EvaTestRunResult" };
 

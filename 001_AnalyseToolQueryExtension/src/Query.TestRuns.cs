@@ -35,11 +35,11 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<EvaTestRunInfo>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
 							// A query with no rows returns an empty Values list, not null.
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								EvaTestRunInfo sub = new EvaTestRunInfo()
 								{
@@ -110,10 +110,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<EvaTestRunInfo>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								EvaTestRunInfo sub = new EvaTestRunInfo()
 								{
@@ -173,12 +173,12 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<StringResult>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
 							// Only the first row's TXT_INFO is used. If there is no row, RawValue
 							// is left unset and the result is still returned.
-							if (await reader.ReadAsync(eb))
+							if (await reader.ReadAsync(GlobalToken))
 							{
 								rtn.RawValue = reader["TXT_INFO"].ToString();
 							}
@@ -223,10 +223,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<EvaTestInfoText>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								EvaTestInfoText sub = new EvaTestInfoText()
 								{
@@ -279,12 +279,12 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<TestPlanHeader>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
 							// Only the first row fills the header. If there is no row, the object
 							// still returns with its end time set and with empty fields.
-							if (await reader.ReadAsync(eb))
+							if (await reader.ReadAsync(GlobalToken))
 							{
 								rtn.Release = reader["TP_RELEASE"].ToString();
 								rtn.Version = reader["TP_VERSION"].ToString();
@@ -333,10 +333,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<TestPlanParameter>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								TestPlanParameter sub = new TestPlanParameter()
 								{
@@ -388,10 +388,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<TestPlanTestStep>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								TestPlanTestStep sub = new TestPlanTestStep()
 								{
@@ -449,10 +449,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<ArrayResult<TestPlanAttribute>>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							while (await reader.ReadAsync(eb))
+							while (await reader.ReadAsync(GlobalToken))
 							{
 								TestPlanAttribute sub = new TestPlanAttribute()
 								{
@@ -504,10 +504,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<StringResult>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							if (await reader.ReadAsync(eb))
+							if (await reader.ReadAsync(GlobalToken))
 							{
 								// The column object is stored as is, not through ToString as in
 								// the other string results. A NULL name can therefore reach
@@ -554,10 +554,10 @@ namespace AnalyseToolQueryExtension
 						// This query goes to the product-analysis database through SqlClient, so
 						// it uses SqlDataReader rather than OracleDataReader. The query text must
 						// be written for that server.
-						System.Data.SqlClient.SqlDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						System.Data.SqlClient.SqlDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							if (await reader.ReadAsync(eb))
+							if (await reader.ReadAsync(GlobalToken))
 							{
 								// This stores the raw column object, the same as the WIP material
 								// lookup. A NULL name is not turned into an empty string here.
@@ -604,10 +604,10 @@ namespace AnalyseToolQueryExtension
 				return await ExecuteMesQuery<MamaInfo>(
 					async (cmd) =>
 					{
-						OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+						OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 						try
 						{
-							if (await reader.ReadAsync(eb))
+							if (await reader.ReadAsync(GlobalToken))
 							{
 								// Only the first row is read. If there is no row, UnitId, Material
 								// and LockId stay at their defaults and LockInfo is never built.

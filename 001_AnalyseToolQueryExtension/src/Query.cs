@@ -16,7 +16,6 @@ namespace AnalyseToolQueryExtension
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private CancellationToken GlobalToken;
-        private CancellationToken eb => GlobalToken;
         private CancellationToken CancellationToken => GlobalToken;
 
         private readonly SemaphoreSlim _mesQueryLock;
@@ -232,12 +231,7 @@ namespace AnalyseToolQueryExtension
                         sub.Equipment = reader["EQUIPMENT"].ToString();
                         sub.Station = reader["STATION"].ToString();
                         sub.StationDescription = reader["DESC_SHORT"].ToString();
-                        var res1 = reader["CHECKIN"].ToString();
-                        var res2 = reader["FAIL"].ToString();
-                        var res3 = reader["YIELD"].ToString();
-                        var res4 = reader["LOSS"].ToString();
-
-                        sub.Result = Converters.ResArrayToUnitState(res1, res2, res3, res4);
+                        sub.Result = Converters.ResArrayToUnitState(reader["CHECKIN"].ToString(), reader["FAIL"].ToString(), reader["YIELD"].ToString(), reader["LOSS"].ToString());
                         sub.Created = reader.IsDBNull(reader.GetOrdinal("CREATED")) ? null : reader.GetDateTime(reader.GetOrdinal("CREATED"));
                         sub.Updated = reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? null : reader.GetDateTime(reader.GetOrdinal("UPDATED"));
                         sub.OrderLockId = reader["ORDER_LOCK_DESC"].ToString();

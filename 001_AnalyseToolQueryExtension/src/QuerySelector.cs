@@ -79,14 +79,14 @@ namespace AnalyseToolQueryExtension
                 return null;
             }
 
-            string queestions;
-            Get(query, out queestions);
+            string queries;
+            Get(query, out queries);
 
             string pattern = $@"-- BLS\s*{blockName}\s*([\s\S]*?)-- BLE";
 
             var regex = new Regex(pattern, RegexOptions.IgnoreCase);
 
-            var match = regex.Match(queestions ?? string.Empty);
+            var match = regex.Match(queries ?? string.Empty);
 
             // A missing block always throws; callers that pass throws: true rely on that.
             if (!match.Success)

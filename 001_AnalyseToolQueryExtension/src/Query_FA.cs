@@ -28,9 +28,9 @@ namespace AnalyseToolQueryExtension
             {
                 return await ExecuteMesQuery(async cmd =>
                 {
-                    using OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+                    using OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                    if (await reader.ReadAsync(eb))
+                    if (await reader.ReadAsync(GlobalToken))
                     {
                         rtn.Job = reader["JOB"].ToString();
                         rtn.JobType = reader["JOB_TYPE"].ToString();
@@ -137,9 +137,9 @@ namespace AnalyseToolQueryExtension
                 ArrayResult<OrderStep> steps = await ExecuteMesQuery(
                     async cmd =>
                     {
-                        using OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+                        using OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                        while (await reader.ReadAsync(eb))
+                        while (await reader.ReadAsync(GlobalToken))
                         {
                             OrderStep sub = new OrderStep()
                             {
@@ -204,9 +204,9 @@ namespace AnalyseToolQueryExtension
                 return await ExecuteMesQuery(
                     async cmd =>
                     {
-                        using OracleDataReader reader = await cmd.ExecuteReaderAsync(eb);
+                        using OracleDataReader reader = await cmd.ExecuteReaderAsync(GlobalToken);
 
-                        while (await reader.ReadAsync(eb))
+                        while (await reader.ReadAsync(GlobalToken))
                         {
                             int curStep;
                             OrderStepFlow sub = new OrderStepFlow()

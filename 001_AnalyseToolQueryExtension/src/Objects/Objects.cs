@@ -54,21 +54,21 @@ namespace AnalyseToolQueryExtension.Objects
             }
         }
 
-        public static UnitResult ResArrayToUnitState(string res1, string res2, string res3, string res4)
+        public static UnitResult ResArrayToUnitState(string checkIn, string fail, string yield, string loss)
         {
             // Order sets priority: the first non-"0" field wins. For example, ("0","2","5","0")
             // gives Fail, not Pass. Null, empty or "00" all count as non-zero.
-            if (res1 != "0") return UnitResult.CheckIn;
-            if (res2 != "0") return UnitResult.Fail;
-            if (res3 != "0") return UnitResult.Pass;
-            if (res4 != "0") return UnitResult.Scrap;
+            if (checkIn != "0") return UnitResult.CheckIn;
+            if (fail != "0") return UnitResult.Fail;
+            if (yield != "0") return UnitResult.Pass;
+            if (loss != "0") return UnitResult.Scrap;
             return UnitResult.None;
         }
 
-        public static UnitResult ResArrayToUnitState(int res1, int res2, int res3, int res4)
+        public static UnitResult ResArrayToUnitState(int checkIn, int fail, int yield, int loss)
         {
             // Converts through strings, so any non-zero int, including negatives, counts as set.
-            return ResArrayToUnitState(res1.ToString(),res2.ToString(),res3.ToString(),res4.ToString());
+            return ResArrayToUnitState(checkIn.ToString(),fail.ToString(),yield.ToString(),loss.ToString());
         }
 
         public static BuildType StringToBuildType(string buildType)

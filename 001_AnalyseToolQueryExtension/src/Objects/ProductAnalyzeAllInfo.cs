@@ -147,7 +147,7 @@ namespace AnalyseToolQueryExtension.Objects
         /// <summary>
         /// Gets or sets the detection parameters.
         /// </summary>
-        public string DetectionParms { get; set; } = string.Empty;
+        public string DetectionParams { get; set; } = string.Empty;
 
 
         /// <summary>
