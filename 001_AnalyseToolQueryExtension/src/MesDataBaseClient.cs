@@ -108,7 +108,7 @@ namespace AnalyseToolQueryExtension
             {
                 // The raw path returns the current field as it stands, possibly null, with no
                 // liveness check and no reconnect.
-                return (_connection ?? (_connection = null)) as OracleConnection;
+                return _connection;
             }
             
             try

@@ -70,12 +70,11 @@ namespace AnalyseToolQueryExtension
             {
                 // The raw path returns the field unchanged, possibly null or closed, without any
                 // state check.
-                return (_connection ?? (_connection = null)) as SqlConnection;
+                return _connection;
             }
             
-            // The non-short-circuit & evaluates both operands, but the result matches &&. Without
-            // autoReconnect, a null connection returns null below.
-            if (_connection == null & autoReconnect)
+            // Without autoReconnect, a null connection returns null below.
+            if (_connection == null && autoReconnect)
                 await Connect();
             if (_connection == null && !autoReconnect)
                 return null;

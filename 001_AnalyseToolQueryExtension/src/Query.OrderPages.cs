@@ -50,8 +50,7 @@ namespace AnalyseToolQueryExtension
                     // add filter params
                     foreach (var p in ps) cmd.Parameters.Add(new OracleParameter(p.ParameterName, p.Value));
 
-                    var total = Convert.ToInt32(await cmd.ExecuteScalarAsync(CancellationToken));
-                    return total;
+                    return Convert.ToInt32(await cmd.ExecuteScalarAsync(CancellationToken));
                 }, countSql);
             }
             catch (Exception e)
@@ -102,17 +101,17 @@ namespace AnalyseToolQueryExtension
 
                                 SubsetId = reader["SUBSET_ID_L"].ToString(),
 
-                                RepeatCounter = int.TryParse(reader["STEP_REPEAT_COUNTER"].ToString(), out var repeatCounter) ? repeatCounter : null as int?,
-                                QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyCheckIn) ? qtyCheckIn : null as int?,
-                                QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyFail) ? qtyFail : null as int?,
-                                QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield) ? qtyYield : null as int?,
-                                QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss) ? qtyLoss : null as int?,
+                                RepeatCounter = int.TryParse(reader["STEP_REPEAT_COUNTER"].ToString(), out var repeatCounter) ? repeatCounter : null,
+                                QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyCheckIn) ? qtyCheckIn : null,
+                                QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyFail) ? qtyFail : null,
+                                QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield) ? qtyYield : null,
+                                QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss) ? qtyLoss : null,
 
                                 UserStringId = reader["USER_STR_DESCRIPT"].ToString(),
                                 LockId = reader["LOCK_DESCRIPT"].ToString(),
 
-                                Created = !reader.IsDBNull(reader.GetOrdinal("CREATED")) ? reader.GetDateTime(reader.GetOrdinal("CREATED")) : null as DateTime?,
-                                Updated = !reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("UPDATED")) : null as DateTime?,
+                                Created = !reader.IsDBNull(reader.GetOrdinal("CREATED")) ? reader.GetDateTime(reader.GetOrdinal("CREATED")) : null,
+                                Updated = !reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("UPDATED")) : null,
                             };
 
                             // An empty or "0" lock description counts as "no lock". The LOCK_*
@@ -127,9 +126,9 @@ namespace AnalyseToolQueryExtension
                                     StepId = reader["LOCK_STEP_ID"].ToString(),
                                     Operator = reader["LOCK_OPERATOR"].ToString(),
                                     Comment = reader["LOCK_COMMENT"].ToString(),
-                                    Created = !reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED")) ? reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED")) : null as DateTime?,
+                                    Created = !reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED")) ? reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED")) : null,
                                 };
-                                sub.LockInfo?.SetEndTime();
+                                sub.LockInfo.SetEndTime();
                             }
 
                             // The unit's end time is set after its lock info has been built, so it
@@ -208,8 +207,7 @@ namespace AnalyseToolQueryExtension
                     // add filter params
                     foreach (var p in ps) cmd.Parameters.Add(new OracleParameter(p.ParameterName, p.Value));
 
-                    var total = Convert.ToInt32(await cmd.ExecuteScalarAsync(CancellationToken));
-                    return total;
+                    return Convert.ToInt32(await cmd.ExecuteScalarAsync(CancellationToken));
                 }, countSql);
             }
             catch (Exception e)
@@ -257,35 +255,35 @@ namespace AnalyseToolQueryExtension
 
                                 PPlan = reader["PPLAN_NAME"].ToString(),
                                 PPlanVersion = reader["PPLAN_VERSION"].ToString(),
-                                PPlanReleased = !reader.IsDBNull(reader.GetOrdinal("PPLAN_RELEASED")) ? reader.GetDateTime(reader.GetOrdinal("PPLAN_RELEASED")) : null as DateTime?,
+                                PPlanReleased = !reader.IsDBNull(reader.GetOrdinal("PPLAN_RELEASED")) ? reader.GetDateTime(reader.GetOrdinal("PPLAN_RELEASED")) : null,
                                 PPlanComplete = reader["PPLAN_COMPLETE"].ToString() == "Y",
 
-                                HistoryUpdated = !reader.IsDBNull(reader.GetOrdinal("HISTORY_UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("HISTORY_UPDATED")) : null as DateTime?,
-                                Terminated = !reader.IsDBNull(reader.GetOrdinal("TERMINATED")) ? reader.GetDateTime(reader.GetOrdinal("TERMINATED")) : null as DateTime?,
+                                HistoryUpdated = !reader.IsDBNull(reader.GetOrdinal("HISTORY_UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("HISTORY_UPDATED")) : null,
+                                Terminated = !reader.IsDBNull(reader.GetOrdinal("TERMINATED")) ? reader.GetDateTime(reader.GetOrdinal("TERMINATED")) : null,
 
                                 ProductionArea = reader["PRODUCTION_AREA"].ToString(),
                                 Priority = reader["PRIORITY"].ToString(),
                                 UserComment = reader["USER_COMMENT"].ToString(),
-                                CreationComplete = !reader.IsDBNull(reader.GetOrdinal("CREATION_COMPLETE")) ? reader.GetDateTime(reader.GetOrdinal("CREATION_COMPLETE")) : null as DateTime?,
+                                CreationComplete = !reader.IsDBNull(reader.GetOrdinal("CREATION_COMPLETE")) ? reader.GetDateTime(reader.GetOrdinal("CREATION_COMPLETE")) : null,
 
-                                TargetStart = !reader.IsDBNull(reader.GetOrdinal("TARGET_START")) ? reader.GetDateTime(reader.GetOrdinal("TARGET_START")) : null as DateTime?,
-                                TargetEnd = !reader.IsDBNull(reader.GetOrdinal("TARGET_END")) ? reader.GetDateTime(reader.GetOrdinal("TARGET_END")) : null as DateTime?,
-                                ProcessStart = !reader.IsDBNull(reader.GetOrdinal("PROCESS_START")) ? reader.GetDateTime(reader.GetOrdinal("PROCESS_START")) : null as DateTime?,
-                                ProcessEnd = !reader.IsDBNull(reader.GetOrdinal("PROCESS_END")) ? reader.GetDateTime(reader.GetOrdinal("PROCESS_END")) : null as DateTime?,
+                                TargetStart = !reader.IsDBNull(reader.GetOrdinal("TARGET_START")) ? reader.GetDateTime(reader.GetOrdinal("TARGET_START")) : null,
+                                TargetEnd = !reader.IsDBNull(reader.GetOrdinal("TARGET_END")) ? reader.GetDateTime(reader.GetOrdinal("TARGET_END")) : null,
+                                ProcessStart = !reader.IsDBNull(reader.GetOrdinal("PROCESS_START")) ? reader.GetDateTime(reader.GetOrdinal("PROCESS_START")) : null,
+                                ProcessEnd = !reader.IsDBNull(reader.GetOrdinal("PROCESS_END")) ? reader.GetDateTime(reader.GetOrdinal("PROCESS_END")) : null,
 
-                                QtyTotal = int.TryParse(reader["QTY_TOTAL"].ToString(), out var qtyTotal) ? qtyTotal : null as int?,
-                                QtyStarted = int.TryParse(reader["QTY_STARTED"].ToString(), out var qtyStarted) ? qtyStarted : null as int?,
-                                QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield) ? qtyYield : null as int?,
-                                QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss) ? qtyLoss : null as int?,
-                                QtyRemoved = int.TryParse(reader["QTY_REMOVED"].ToString(), out var qtyRemoved) ? qtyRemoved : null as int?,
-                                QtyReceived = int.TryParse(reader["QTY_RECEIVED"].ToString(), out var qtyReceived) ? qtyReceived : null as int?,
-                                QtyYieldTotal = int.TryParse(reader["QTY_YIELD_TOTAL"].ToString(), out var qtyYieldTotal) ? qtyYieldTotal : null as int?,
-                                QtyYieldTarget = int.TryParse(reader["QTY_YIELD_TARGET"].ToString(), out var qtyYieldTarget) ? qtyYieldTarget : null as int?,
+                                QtyTotal = int.TryParse(reader["QTY_TOTAL"].ToString(), out var qtyTotal) ? qtyTotal : null,
+                                QtyStarted = int.TryParse(reader["QTY_STARTED"].ToString(), out var qtyStarted) ? qtyStarted : null,
+                                QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield) ? qtyYield : null,
+                                QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss) ? qtyLoss : null,
+                                QtyRemoved = int.TryParse(reader["QTY_REMOVED"].ToString(), out var qtyRemoved) ? qtyRemoved : null,
+                                QtyReceived = int.TryParse(reader["QTY_RECEIVED"].ToString(), out var qtyReceived) ? qtyReceived : null,
+                                QtyYieldTotal = int.TryParse(reader["QTY_YIELD_TOTAL"].ToString(), out var qtyYieldTotal) ? qtyYieldTotal : null,
+                                QtyYieldTarget = int.TryParse(reader["QTY_YIELD_TARGET"].ToString(), out var qtyYieldTarget) ? qtyYieldTarget : null,
 
                                 LockId = reader["LOCK_DESCRIPT"].ToString(),
 
-                                Created = !reader.IsDBNull(reader.GetOrdinal("CREATED")) ? reader.GetDateTime(reader.GetOrdinal("CREATED")) : null as DateTime?,
-                                Updated = !reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("UPDATED")) : null as DateTime?,
+                                Created = !reader.IsDBNull(reader.GetOrdinal("CREATED")) ? reader.GetDateTime(reader.GetOrdinal("CREATED")) : null,
+                                Updated = !reader.IsDBNull(reader.GetOrdinal("UPDATED")) ? reader.GetDateTime(reader.GetOrdinal("UPDATED")) : null,
                                 IsHistory = bool.TryParse(reader["IS_HISTORY"].ToString(), out var isHistory) && isHistory,
                             };
 

@@ -125,7 +125,7 @@ namespace AnalyseToolQueryExtension
                         sub.Operator = reader["OPERATOR"].ToString();
 
                         sub.Created = reader.IsDBNull(reader.GetOrdinal("CREATED"))
-                            ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("CREATED"));
+                            ? null : reader.GetDateTime(reader.GetOrdinal("CREATED"));
 
                         sub.Log = reader["LOG_TEXT"].ToString();
                         sub.SetEndTime();
@@ -230,28 +230,28 @@ namespace AnalyseToolQueryExtension
                         sub.SubsetId = reader["SUBSET_ID_L"].ToString();
 
                         sub.RepeatCounter = int.TryParse(reader["STEP_REPEAT_COUNTER"].ToString(), out var repeatCounter)
-                            ? repeatCounter : (int?)null;
+                            ? repeatCounter : null;
 
                         sub.QtyCheckIn = int.TryParse(reader["QTY_CHECKIN"].ToString(), out var qtyCheckIn)
-                            ? qtyCheckIn : (int?)null;
+                            ? qtyCheckIn : null;
 
                         sub.QtyFail = int.TryParse(reader["QTY_FAIL"].ToString(), out var qtyFail)
-                            ? qtyFail : (int?)null;
+                            ? qtyFail : null;
 
                         sub.QtyYield = int.TryParse(reader["QTY_YIELD"].ToString(), out var qtyYield)
-                            ? qtyYield : (int?)null;
+                            ? qtyYield : null;
 
                         sub.QtyLoss = int.TryParse(reader["QTY_LOSS"].ToString(), out var qtyLoss)
-                            ? qtyLoss : (int?)null;
+                            ? qtyLoss : null;
 
                         sub.UserStringId = reader["USER_STR_DESCRIPT"].ToString();
                         sub.LockId = reader["LOCK_DESCRIPT"].ToString();
 
                         sub.Created = reader.IsDBNull(reader.GetOrdinal("CREATED"))
-                            ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("CREATED"));
+                            ? null : reader.GetDateTime(reader.GetOrdinal("CREATED"));
 
                         sub.Updated = reader.IsDBNull(reader.GetOrdinal("UPDATED"))
-                            ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("UPDATED"));
+                            ? null : reader.GetDateTime(reader.GetOrdinal("UPDATED"));
 
                         if (!string.IsNullOrWhiteSpace(sub.LockId) && sub.LockId != "0")
                         {
@@ -263,10 +263,10 @@ namespace AnalyseToolQueryExtension
                                 Operator = reader["LOCK_OPERATOR"].ToString(),
                                 Comment = reader["LOCK_COMMENT"].ToString(),
                                 Created = reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED"))
-                                    ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED"))
+                                    ? null : reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED"))
                             };
 
-                            sub.LockInfo?.SetEndTime();
+                            sub.LockInfo.SetEndTime();
                         }
 
                         sub.SetEndTime();
@@ -323,7 +323,7 @@ namespace AnalyseToolQueryExtension
         #region RESULT COUNTER
         public async Task<int?> GetResultCount(string table, string column, string value)
         {
-            var rtn = (int?)null;
+            int? rtn = null;
 
             string qtyQry = QuerySelector.Get("DefaultQueries", "ResultCounter", new Dictionary<string, string>
             {
@@ -340,7 +340,7 @@ namespace AnalyseToolQueryExtension
 
                     if (await reader.ReadAsync(GlobalToken))
                     {
-                        rtn = int.TryParse(reader[0].ToString(), out int count) ? count : (int?)null;
+                        rtn = int.TryParse(reader[0].ToString(), out int count) ? count : null;
                     }
 
                     return rtn;

@@ -628,11 +628,11 @@ namespace AnalyseToolQueryExtension
 										StepId = "MAMA",
 										Operator = reader["LOCK_OPERATOR"].ToString(),
 										Comment = reader["LOCK_COMMENT"].ToString(),
-										Created = reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED")) ? (DateTime?)null : reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED"))
+										Created = reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED")) ? null : reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED"))
 									};
 									// LockInfo was just assigned, so it is non-null at this point.
 									// Its end time marks when the lock row was mapped.
-									rtn.LockInfo?.SetEndTime();
+									rtn.LockInfo.SetEndTime();
 								}
 							}
 

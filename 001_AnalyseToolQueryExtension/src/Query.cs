@@ -248,7 +248,7 @@ namespace AnalyseToolQueryExtension
                                 Created = reader.IsDBNull(reader.GetOrdinal("LOCK_CREATED")) ? null : reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED")),
                                 Comment = reader["LOCK_COMMENT"].ToString(),
                             };
-                            sub.LockInfo?.SetEndTime();
+                            sub.LockInfo.SetEndTime();
                         }
 
                         sub.SetEndTime();

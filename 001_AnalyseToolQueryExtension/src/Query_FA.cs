@@ -13,7 +13,7 @@ namespace AnalyseToolQueryExtension
     public partial class Query
     {
         /// <summary>
-        /// Gets order Info from MES.WIP.V_WIP_JOB_JOIN using sql query OrderInfo from file defaultQueries.xml.
+        /// Gets order Info from MES.WIP.V_WIP_JOB_JOIN using sql query OrderInfo from the embedded DefaultQueries.sql.
         /// </summary>
         /// <param name="order">Order number</param>
         /// <returns>new OrderInfo</returns>
@@ -101,7 +101,7 @@ namespace AnalyseToolQueryExtension
                                     ? reader.GetDateTime(reader.GetOrdinal("LOCK_CREATED"))
                                     : null
                             };
-                            rtn.LockInfo?.SetEndTime();
+                            rtn.LockInfo.SetEndTime();
                         }
                     }
 
@@ -121,7 +121,7 @@ namespace AnalyseToolQueryExtension
         }
 
         /// <summary>
-        /// Gets order operation flow from MES.PMS.V_PROCESS_STEP using sql query OrderOperationFlow from file defaultQueries.xml.
+        /// Gets order operation flow from MES.PMS.V_PROCESS_STEP using sql query OrderOperationFlow from the embedded DefaultQueries.sql.
         /// </summary>
         /// <param name="order">Order number</param>
         /// <returns>new ArrayResult of type OrderStep</returns>
@@ -196,8 +196,6 @@ namespace AnalyseToolQueryExtension
                         return rtn;
                     }, qry);
 
-                ArrayResult<OrderStep> flowBase = steps;
-
                 string flowQry = QuerySelector.Get("DefaultQueries", "OrderStepMap",
                     new Dictionary<string, string>() { { ":jobId", order } }, true);
 
@@ -219,11 +217,10 @@ namespace AnalyseToolQueryExtension
                                     : -1
                             };
 
-                            string type = reader["SUCCESSOR_TYPE"].ToString();
-                            sub.FlowType = Converters.StringToFlowType(type);
+                            sub.FlowType = Converters.StringToFlowType(reader["SUCCESSOR_TYPE"].ToString());
                             sub.SetEndTime();
 
-                            flowBase.Values
+                            steps.Values
                                 .Find(
                                     x => x.StepIndex == curStep
                                     )?
@@ -232,7 +229,7 @@ namespace AnalyseToolQueryExtension
                         }
 
                         rtn.SetEndTime();
-                        return flowBase;
+                        return steps;
                     }, flowQry);
             }
             catch (Exception e)

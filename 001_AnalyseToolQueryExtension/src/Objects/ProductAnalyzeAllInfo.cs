@@ -252,7 +252,7 @@ namespace AnalyseToolQueryExtension.Objects
         /// <summary>
         /// Gets the price value as a double.
         /// </summary>
-        public double? PriceValue => double.TryParse(Price, out var value) ? value : (double?)null;
+        public double? PriceValue => double.TryParse(Price, out var value) ? value : null;
 
 
         /// <summary>
