@@ -139,15 +139,15 @@ public class  PageData:INotifyPropertyChanged
         }
     }
 
-    private bool _enabledExternalMultyView = true;
+    private bool _enabledExternalMultiView = true;
 
-    public bool EnabledExternalMultyView
+    public bool EnabledExternalMultiView
     {
-        get => _enabledExternalMultyView;
+        get => _enabledExternalMultiView;
         set
         {
-            _enabledExternalMultyView = value;
-            OnPropertyChanged(nameof(this.EnabledExternalMultyView));
+            _enabledExternalMultiView = value;
+            OnPropertyChanged(nameof(this.EnabledExternalMultiView));
         }
     }
 

@@ -39,7 +39,7 @@ namespace AnalyseToolWpf.DebugTooling
 
             // help-ben dictionary beállítása
             if (cmds.First(x => x is HelpCommand) is HelpCommand h)
-                h.Commands = cmds.Select(x => new KeyValuePair<string, string>(x.Name, x.Help)).ToDictionary(x => x.Key, x => x.Value);
+                h.Commands = cmds.ToDictionary(x => x.Name, x => x.Help);
 
             // Lookup ignores case, so "HELP" and "help" both work. A later command with the same
             // name replaces an earlier one.

@@ -77,7 +77,7 @@ namespace AnalyseToolWpf.DebugTooling
                     if (maybeName != null) i++;
 
                     // Load and save results are discarded, so a failure here is silent.
-                    DebugToolStorage.TryLoad(maybeName, out var _, out var __);
+                    DebugToolStorage.TryLoad(maybeName, out _, out _);
                     continue;
                 }
 

@@ -5,7 +5,7 @@ namespace AnalyseToolWpf.PopUps;
 
 public static class ColumnOptions
 {
-    public static ColumnOptions<T> For<T>(IEnumerable<T> a) => new();
+    public static ColumnOptions<T> For<T>(IEnumerable<T> items) => new();
 }
 
 /// <summary>

@@ -482,12 +482,12 @@ public class DataGridExportPopUpViewModel : ViewModelBase
                 if (Values is not { Count: > 0 }) return;
 
                 {
-                    var test = new DataTable();
+                    var table = new DataTable();
 
                     // A DataTable refuses duplicate column names and by default compares them
                     // case-insensitively, so the headers are made unique first.
                     var cols = MakeUnique(ColumnNames.Select(x => x.GetName).ToList());
-                    foreach (var t in cols) test.Columns.Add(t, typeof(string));
+                    foreach (var t in cols) table.Columns.Add(t, typeof(string));
 
                     // Never more than rowLimit rows: with ten, 25 rows give 10 and 3 give 3.
                     var dataRange = Values?.GetRange(0, Math.Min(rowLimit, Values.Count));
@@ -495,15 +495,15 @@ public class DataGridExportPopUpViewModel : ViewModelBase
 
                     foreach (var item in dataRange)
                     {
-                        var row = test.NewRow();
+                        var row = table.NewRow();
                         // Short rows are padded with empty strings, and cells beyond the column
                         // count are ignored.
                         for (var i = 0; i < cols.Count; i++) row[i] = item != null && i < item.Count ? item[i] : string.Empty;
 
-                        test.Rows.Add(row);
+                        table.Rows.Add(row);
                     }
 
-                    GridView = test.DefaultView;
+                    GridView = table.DefaultView;
 
                     PreviewText = string.Empty;
                 }

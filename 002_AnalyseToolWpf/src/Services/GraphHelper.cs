@@ -126,11 +126,9 @@ namespace AnalyseToolWpf.Services
 
             // 4) 建立貝茲（把手長度依距離決定），插入避障
             double dPts = (p3 - p0).Length;
-            // Equal to dPts, since dPts is already a non-negative length.
-            double len = Math.Sqrt(dPts * dPts);
             // Anchors closer than 1 px get a straight line so the curve handles and arrow
             // direction never divide by a near-zero length.
-            if (len < 1)
+            if (dPts < 1)
             {
                 ec.SetEdgePathManually(GeometryFromLineWithArrow(p0, p3, ARROW_SIZE));
                 return;
@@ -138,9 +136,6 @@ namespace AnalyseToolWpf.Services
 
             // 計算平行邊的編號與總數
             GetParallelInfo(area, ec, out int index, out int count);
-
-            // 把手長度（依長度比例與最小/最大）
-            double hLen = Clamp(len * HANDLE_FACTOR, HANDLE_MIN, HANDLE_MAX);
 
             // t1 points out of the target; negating it gives the direction in which the curve
             // arrives.
@@ -234,8 +229,7 @@ namespace AnalyseToolWpf.Services
             if (dLen < 1e-6) dLen = 1;
             d /= dLen;
             var left = new Vector(-d.Y, d.X);
-            var back = d;
-            var basePoint = tip - back * size;
+            var basePoint = tip - d * size;
             var p1 = basePoint + left * (size * 0.6);
             var p2 = basePoint - left * (size * 0.6);
 
@@ -385,8 +379,7 @@ namespace AnalyseToolWpf.Services
             // Nearly straight ends (below 1e-4) keep the pure tangent, avoiding a jittering tilt.
             if (curvMag >= 1e-4)
             {
-                double raw = sign * Math.Min(maxBiasDeg * Math.PI / 180.0, curvMag * 40.0);
-                biasRad = raw;
+                biasRad = sign * Math.Min(maxBiasDeg * Math.PI / 180.0, curvMag * 40.0);
             }
 
             // 旋轉切線方向
@@ -455,12 +448,11 @@ namespace AnalyseToolWpf.Services
                         (p0.Y + p3.Y) * 0.5 + perp.Y * off * sign
                     );
 
-                    var d = dir;     // 單位切線（沿 p0→p3）
                     var U1 = (p0 + t0 * b); // 起段把手（已外推）
                     // U2 and V1 lie on one line through mid, so the two halves join smoothly
                     // without a kink.
-                    var U2 = (mid - d * b); // 起段終點把手
-                    var V1 = (mid + d * b); // 終段起點把手
+                    var U2 = (mid - dir * b); // 起段終點把手
+                    var V1 = (mid + dir * b); // 終段起點把手
                     var V2 = (p3 - tIn * b); // 終段把手（已外推）
 
                     // 2) 兩段都檢查障礙盒

@@ -66,9 +66,7 @@ namespace AnalyseToolWpf.Services
         }
         public static PageData? GetPage(string name)
         {
-            var page = AllPage.FirstOrDefault(page => page.Name == name);
-
-            return page;
+            return AllPage.FirstOrDefault(page => page.Name == name);
         }
 
         public static PageData? GetPage(int index)

@@ -452,8 +452,7 @@ namespace AnalyseToolWpf.Services
         {
             // The lock is re-entrant, so calling the locking GetToken while already holding it is
             // allowed.
-            var tok = GetToken(path);
-            return tok;
+            return GetToken(path);
         }
 
         private static void CollectLeaves(JToken node, string path, List<KeyValuePair<string, JToken>> output)

@@ -75,8 +75,7 @@ namespace AnalyseToolWpf.Services
             get
             {
                 // Hands back the raw JToken; the converter turns it into the control's type.
-                var jt = Settings.GetToken(_path);
-                return jt;
+                return Settings.GetToken(_path);
             }
             set
             {

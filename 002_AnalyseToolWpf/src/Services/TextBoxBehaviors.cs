@@ -114,8 +114,7 @@ namespace AnalyseToolWpf.Services
             if (!GetDisableOnCanExecuteFalse(tb)) return;
             // No text is passed: a box disabled for its own text could never be typed into again.
             // The text is checked when Enter is pressed.
-            bool enabled = command.CanExecute(null);
-            tb.IsEnabled = enabled;
+            tb.IsEnabled = command.CanExecute(null);
         }
 
         // Help: IsEnabled for Enter-push, but dont Execute

@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Backs a bar comparing an ordered quantity (BaseValue) with the delivered quantity (Value).
-/// Remind, Percent and RemindWidth are derived values and have no public setter.
+/// Remaining, Percent and RemainingWidth are derived values and have no public setter.
 /// </summary>
 public class OrderQtyLineViewModel : INotifyPropertyChanged
 {
@@ -35,14 +35,14 @@ public class OrderQtyLineViewModel : INotifyPropertyChanged
         }
     }
 
-    private int _remind = 0;
-    public int Remind
+    private int _remaining = 0;
+    public int Remaining
     {
-        get => _remind;
+        get => _remaining;
         private set
         {
-            _remind = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Remind)));
+            _remaining = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Remaining)));
         }
     }
 
@@ -57,7 +57,7 @@ public class OrderQtyLineViewModel : INotifyPropertyChanged
         }
     }
 
-    private double _borderRadius = 10L;
+    private double _borderRadius = 10;
     public double BorderRadius
     {
         get => _borderRadius;
@@ -68,7 +68,7 @@ public class OrderQtyLineViewModel : INotifyPropertyChanged
         }
     }
     
-    private double _borderThickness = 1L;
+    private double _borderThickness = 1;
     public double BorderThickness
     {
         get => _borderThickness;
@@ -132,42 +132,42 @@ public class OrderQtyLineViewModel : INotifyPropertyChanged
             _lineWidth = value;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LineWidth)));
             // Only this setter triggers a recalculation. Setting BaseValue or Value alone leaves
-            // Remind, Percent and RemindWidth unchanged until LineWidth is set again.
+            // Remaining, Percent and RemainingWidth unchanged until LineWidth is set again.
             OnSizeChanged();
         }
     }
     
-    private double _remindWidth = 0;
-    public double RemindWidth
+    private double _remainingWidth = 0;
+    public double RemainingWidth
     {
-        get => _remindWidth;
+        get => _remainingWidth;
         set
         {
-            _remindWidth = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RemindWidth)));
+            _remainingWidth = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RemainingWidth)));
         }
     }
 
     private void CalculateSize()
     {
-        // A zero base would divide by zero below. The whole bar counts as remaining, and Remind
+        // A zero base would divide by zero below. The whole bar counts as remaining, and Remaining
         // and Percent keep their previous values.
         if (BaseValue == 0)
         {
-            RemindWidth = LineWidth;
+            RemainingWidth = LineWidth;
             return;
         }
 
         // Width per unit. For example, LineWidth 300 and BaseValue 200 give 1.5.
-        double itemRemindWidth = LineWidth / BaseValue;
+        double widthPerUnit = LineWidth / BaseValue;
 
-        Remind = BaseValue - Value;
+        Remaining = BaseValue - Value;
         // Math.Round rounds halves to even, so 12.5 becomes 12. With Value 50 of 200, Percent is
         // 25.
         Percent = (int)Math.Round((double)(100 * Value) / BaseValue);
         
-        // Continuing the example, Remind 150 times 1.5 gives a remaining width of 225.
-        RemindWidth = Remind * itemRemindWidth;
+        // Continuing the example, Remaining 150 times 1.5 gives a remaining width of 225.
+        RemainingWidth = Remaining * widthPerUnit;
     }
 
     private void OnSizeChanged()

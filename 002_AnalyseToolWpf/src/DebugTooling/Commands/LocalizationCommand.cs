@@ -32,7 +32,7 @@ namespace AnalyseToolWpf.DebugTooling.Commands
                         return CommandResult.Continue;
                 }
             }
-            Console.WriteLine($"Invalid Localization command.");
+            Console.WriteLine("Invalid Localization command.");
             return CommandResult.Continue;
 
         }

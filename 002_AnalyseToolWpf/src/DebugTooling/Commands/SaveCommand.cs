@@ -11,11 +11,11 @@ namespace AnalyseToolWpf.DebugTooling.Commands
         public CommandResult Execute(string[] args)
         {
             // Only the first argument is used as the name; null lets the storage choose one, and
-            // the name it picked is reported back.
+            // the path it saved to is reported back.
             string name = (args != null && args.Length > 0) ? args[0] : null;
-            string savedName;
-            if (DebugToolStorage.TrySave(name, out savedName))
-                SafeConsole.WriteLine("Saved: " + savedName);
+            string path;
+            if (DebugToolStorage.TrySave(name, out path))
+                SafeConsole.WriteLine("Saved: " + path);
             else
                 SafeConsole.WriteLine("Save failed.");
             return CommandResult.Continue;

@@ -221,7 +221,7 @@ namespace AnalyseToolWpf.Pages.SettingsPage
             // host and uses a backdrop.
             OpenMdCommand = new RelayCommand(async delegate
             {
-                VersionMdVIewPopUp mdv = new VersionMdVIewPopUp(VersionId);
+                VersionMdViewPopUp mdv = new VersionMdViewPopUp(VersionId);
                 PopUpHelper.ShowPopUp(new InternalPopUpArgs()
                 {
                     ExternalModeEnabled = false,

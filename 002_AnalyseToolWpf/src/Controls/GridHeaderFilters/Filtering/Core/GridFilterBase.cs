@@ -14,7 +14,7 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Core {
         /// </summary>
         protected GridFilterBase(TEditor editor) {
             EditorVm = editor ?? throw new ArgumentNullException(nameof(editor));
-            ((INotifyPropertyChanged)EditorVm).PropertyChanged += (_, __) => OnPropertyChanged(nameof(IsActive));
+            EditorVm.PropertyChanged += (_, __) => OnPropertyChanged(nameof(IsActive));
         }
 
         public TEditor EditorVm { get; }

@@ -21,18 +21,18 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Filters.InMemory
             if (!value.HasValue) return false;
 
             var operandValue = EditorVm.AppliedValue.Value;
-            var value2 = value.Value;
+            var number = value.Value;
             return EditorVm.AppliedMode switch
             {
-                NumberMatchMode.Equals => value2 == operandValue,
-                NumberMatchMode.NotEquals => value2 != operandValue,
-                NumberMatchMode.Greater => value2 > operandValue,
-                NumberMatchMode.GreaterOrEqual => value2 >= operandValue,
-                NumberMatchMode.Less => value2 < operandValue,
-                NumberMatchMode.LessOrEqual => value2 <= operandValue,
-                NumberMatchMode.StartsWith => value2.ToString(CultureInfo.CurrentCulture).StartsWith(EditorVm.AppliedText, StringComparison.CurrentCulture),
-                NumberMatchMode.EndsWith => value2.ToString(CultureInfo.CurrentCulture).EndsWith(EditorVm.AppliedText, StringComparison.CurrentCulture),
-                _ => value2.ToString(CultureInfo.CurrentCulture).IndexOf(EditorVm.AppliedText, StringComparison.CurrentCulture) >= 0
+                NumberMatchMode.Equals => number == operandValue,
+                NumberMatchMode.NotEquals => number != operandValue,
+                NumberMatchMode.Greater => number > operandValue,
+                NumberMatchMode.GreaterOrEqual => number >= operandValue,
+                NumberMatchMode.Less => number < operandValue,
+                NumberMatchMode.LessOrEqual => number <= operandValue,
+                NumberMatchMode.StartsWith => number.ToString(CultureInfo.CurrentCulture).StartsWith(EditorVm.AppliedText, StringComparison.CurrentCulture),
+                NumberMatchMode.EndsWith => number.ToString(CultureInfo.CurrentCulture).EndsWith(EditorVm.AppliedText, StringComparison.CurrentCulture),
+                _ => number.ToString(CultureInfo.CurrentCulture).IndexOf(EditorVm.AppliedText, StringComparison.CurrentCulture) >= 0
             };
         }
     }

@@ -27,12 +27,12 @@ namespace AnalyseToolWpf.Controls.GridHeaderFilters.Filtering.Filters.Remote
                 };
             }
 
-            var resolvedFrom = from.HasValue;
-            var resolvedTo = to.HasValue;
+            var hasFrom = from.HasValue;
+            var hasTo = to.HasValue;
 
             // With both bounds, each bound becomes its own filter, ANDed together (UseOr false)
             // and marked SeparatedWhere.
-            if (resolvedFrom && resolvedTo)
+            if (hasFrom && hasTo)
             {
                 var group = new QueryFilterGroup();
 

@@ -8,9 +8,9 @@ namespace AnalyseToolWpf.CommonPopUps.VersionMdViewPopUp;
 /// <summary>
 /// The release notes of one version, shown by UpdateViewPage once they are loaded.
 /// </summary>
-public class VersionMdVIewPopUp : ContentControl
+public class VersionMdViewPopUp : ContentControl
 {
-    public VersionMdVIewPopUp(int versionId)
+    public VersionMdViewPopUp(int versionId)
     {
         MinWidth = 600;
         MinHeight = 400;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace AnalyseToolWpf.PopUps;
 
 /// <summary>
-/// Datacontext for PopUpConstantWindow
+/// DataContext of PopUpBaseLayer and ExternalWindow
 /// </summary>
 public sealed class InternalPopUpArgs : DataObjects.ViewModelBase
 {
@@ -15,7 +15,7 @@ public sealed class InternalPopUpArgs : DataObjects.ViewModelBase
     /// an instance is inspected.
     /// </summary>
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private bool _backDropEnabled                                         = true;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private bool _closeOnBackdropClick                                      = true;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private bool _closeOnBackDropClick                                      = true;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private bool _isClosable                                                 = true;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private VerticalAlignment   _verticalContentAlignment                      = VerticalAlignment.Center;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private HorizontalAlignment _horizontalContentAlignment                    = HorizontalAlignment.Center;
@@ -49,11 +49,7 @@ public sealed class InternalPopUpArgs : DataObjects.ViewModelBase
     /// </summary>
     public bool BackDropEnabled                             { get => _backDropEnabled; set    { _backDropEnabled                  = value; OnPropertyChanged(nameof(BackDropEnabled)); } }
 
-    /// <summary>
-    /// The field is spelled _closeOnBackdropClick while the property uses BackDrop; bindings must
-    /// use the property name.
-    /// </summary>
-    public bool CloseOnBackDropClick                        { get => _closeOnBackdropClick; set    { _closeOnBackdropClick                  = value; OnPropertyChanged(nameof(CloseOnBackDropClick)); } }
+    public bool CloseOnBackDropClick                        { get => _closeOnBackDropClick; set    { _closeOnBackDropClick                  = value; OnPropertyChanged(nameof(CloseOnBackDropClick)); } }
 
     /// <summary>
     /// Whether content is independently closable or not.
