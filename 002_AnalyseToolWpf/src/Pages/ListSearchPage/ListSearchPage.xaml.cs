@@ -36,9 +36,9 @@ namespace AnalyseToolWpf.Pages.ListSearchPage
         }
         private void UpdateLineNumbers()
         {
-            string[] deLines = SearchTextBox.Text.Split('\n');
+            string[] lines = SearchTextBox.Text.Split('\n');
             // Split returns one element for empty text, so empty text is counted as zero lines.
-            int totalLines = string.IsNullOrEmpty(SearchTextBox.Text) ? 0 : deLines.Length;
+            int totalLines = string.IsNullOrEmpty(SearchTextBox.Text) ? 0 : lines.Length;
 
             StringBuilder lineNumbers = new StringBuilder();
             int lineno = 1;
@@ -46,7 +46,7 @@ namespace AnalyseToolWpf.Pages.ListSearchPage
             {
                 // Blank lines, including ones holding only "\r", get a space so the numbers stay
                 // level with their rows. For example, "a\n\nb" is numbered as 1, blank, 2.
-                if (string.IsNullOrWhiteSpace(deLines[i - 1]))
+                if (string.IsNullOrWhiteSpace(lines[i - 1]))
                 {
                     lineNumbers.AppendLine(" ");
                 }

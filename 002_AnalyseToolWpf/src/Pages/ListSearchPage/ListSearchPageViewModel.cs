@@ -372,6 +372,6 @@ public class ListSearchPageViewModel : INotifyPropertyChanged {
     /// matches the property and WPF bindings refresh that column. With no subscribers, the ?. skips
     /// the call and nothing is raised.
     /// </summary>
-    protected void OnPropertyChanged([CallerMemberName] string? n = null) =>
-        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(n));
+    protected void OnPropertyChanged([CallerMemberName] string? propertyName = null) =>
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 }

@@ -12,12 +12,13 @@ namespace AnalyseToolWpf.Pages.MainPage
     public partial class MainPage : UserControl
     {
         /// <summary>
-        /// Remembers the page shown before the current one so an index of -1 can fall back to it.
+        /// Remembers the kind of the page shown before the current one.
         /// </summary>
         private PageSelectorType _lastPageType = PageSelectorType.InternalPages;
         /// <summary>
-        /// -1 means no page has been shown yet; PageShift returns without changing anything while
-        /// this is still -1.
+        /// The page shown before the current one, which an index of -1 falls back to. -1 means no
+        /// page has been shown yet; PageShift returns without changing anything while this is still
+        /// -1.
         /// </summary>
         private int _lastPage = -1;
 

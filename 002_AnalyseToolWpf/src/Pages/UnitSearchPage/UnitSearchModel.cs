@@ -34,7 +34,7 @@ public class UnitSearchModel
 
     public string EvaDate => (UnitInfo?.EvaInfo?.Count > 0
         ? $"{UnitInfo?.EvaInfo?[0]?.RunDate:yyyy-MM-dd HH:mm:ss}"
-        : string.Empty) ?? "";
+        : string.Empty);
 
     public string MrgCarrier { get; set; }
 

@@ -75,7 +75,7 @@ public class UnitSearchPageViewModel : ViewModelBase
     private List<ProdAnaInfoViewModel> _paInfos;
     
     /// <summary>
-    /// Selected EVA run's mode (0 - first view, 1 - last view, 2 - selected view)
+    /// Selected EVA run's mode (0 - last failed run, 1 - selected run, 2 - all fails)
     /// Note: Detailed up by this parameter in UI because it is complicated to set trigger by code (SelectionChanged & DataContextChanged conflict)
     /// </summary>
     private int _selectedEvaRunMode = 0;
@@ -362,17 +362,17 @@ public class UnitSearchPageViewModel : ViewModelBase
         CarrierInfoCommand = new RelayCommand(action: _ =>
         {
             var unit = Model?.UnitInfo?.UnitId;
-            if (unit == null || string.IsNullOrWhiteSpace(unit)) return;
+            if (string.IsNullOrWhiteSpace(unit)) return;
 
             var cVm = new CarrierPopUpViewModel();
-            cVm.SelectedUnitAction = (selectedUnitAction) =>
+            cVm.SelectedUnitAction = (unitId) =>
             {
                 // A null selection leaves the carrier popup open.
-                if (selectedUnitAction == null)
+                if (unitId == null)
                     return;
 
                 PopUpHelper.ClosePopUp();
-                SearchUnit(selectedUnitAction);
+                SearchUnit(unitId);
             };
 
             PopUpHelper.ShowPopUp(new InternalPopUpArgs
@@ -724,8 +724,7 @@ public class UnitSearchPageViewModel : ViewModelBase
 
         // A fresh Query per search is bound to this search's token, so cancelling reaches both
         // backend calls.
-        _query = new Query(_cts.Token);
-        var query = _query;
+        var query = new Query(_cts.Token);
 
         AiSearchIsBusy = false;
         AiFieldEnabled = false;
@@ -788,11 +787,6 @@ public class UnitSearchPageViewModel : ViewModelBase
     /// Cancel action
     /// </summary>
     public void CancelSearch() => _cts?.Cancel();
-
-    /// <summary>
-    /// Query link instance
-    /// </summary>
-    private Query _query;
 
     /// <summary>
     /// Cancellation token

@@ -227,7 +227,7 @@ public class CarrierPopUpViewModel : ViewModelBase
             _cts = cts = new CancellationTokenSource();
             _query = new Query(_cts.Token);
 
-            var carriers = await new Query(_cts.Token).GetCarriersInfo(unitId);
+            var carriers = await _query.GetCarriersInfo(unitId);
 
 
             if (carriers?.Values is { Count: > 0 })
@@ -267,7 +267,7 @@ public class CarrierPopUpViewModel : ViewModelBase
             var subInfo = await _query.GetCarrierSubUnitsInfo(carrierId, carrierIdType);
             // A null result or null Values leaves the grid empty.
             if (subInfo?.Values != null)
-                foreach (var info in subInfo?.Values)
+                foreach (var info in subInfo.Values)
                 {
                     SubUnits.Add(new CarrierSubUnitViewModel(info));
                 }

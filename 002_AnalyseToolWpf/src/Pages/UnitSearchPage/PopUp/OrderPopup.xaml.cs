@@ -61,7 +61,7 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         {
             LoadingScreen.Visibility = Visibility.Visible;
             this.OrderId = orderId;
-            if (string.IsNullOrWhiteSpace(OrderId) || string.IsNullOrEmpty(OrderId)) return;
+            if (string.IsNullOrWhiteSpace(OrderId)) return;
 
             await Task.Delay(200);
             
@@ -294,12 +294,12 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
         /// </summary>
         private void InventoryDataGrid_OnSorting(object sender, DataGridSortingEventArgs e)
         {
-            var hC = e.Column;
-            var i = hC.DisplayIndex;
+            var column = e.Column;
+            var i = column.DisplayIndex;
             
             // At this event SortDirection still holds the direction from before this click; the
             // grid then turns Ascending into Descending and anything else into Ascending.
-            var sD = hC.SortDirection == ListSortDirection.Ascending ? "DESC" : "ASC";
+            var sortDirection = column.SortDirection == ListSortDirection.Ascending ? "DESC" : "ASC";
             
             switch (i)
             {
@@ -307,57 +307,57 @@ namespace AnalyseToolWpf.Pages.UnitSearchPage.PopUp
                 {
                     // The State column sorts on the four quantity columns that the state filters
                     // also test.
-                    _inventoryQuerySettings.OrderBy = $"QTY_YIELD {sD}, QTY_FAIL {sD}, QTY_CHECKIN {sD}, QTY_LOSS {sD}";
+                    _inventoryQuerySettings.OrderBy = $"QTY_YIELD {sortDirection}, QTY_FAIL {sortDirection}, QTY_CHECKIN {sortDirection}, QTY_LOSS {sortDirection}";
                     break;
                 }
                 case 1:
                 {
-                    _inventoryQuerySettings.OrderBy = $"UNIT_ID_IN {sD}";
+                    _inventoryQuerySettings.OrderBy = $"UNIT_ID_IN {sortDirection}";
                     break;
                 }
                 case 2:
                 {
-                    _inventoryQuerySettings.OrderBy = $"UNIT_ID_IN_TYPE {sD}";
+                    _inventoryQuerySettings.OrderBy = $"UNIT_ID_IN_TYPE {sortDirection}";
                     break;
                 }
                 case 3:
                 {
-                    _inventoryQuerySettings.OrderBy = $"PROCESS_STEP_ID {sD}";
+                    _inventoryQuerySettings.OrderBy = $"PROCESS_STEP_ID {sortDirection}";
                     break;
                 }
                 case 4:
                 {
-                    _inventoryQuerySettings.OrderBy = $"PROCESS_STEP {sD}";
+                    _inventoryQuerySettings.OrderBy = $"PROCESS_STEP {sortDirection}";
                     break;
                 }
                 case 5:
                 {
-                    _inventoryQuerySettings.OrderBy = $"EQUIPMENT {sD}";
+                    _inventoryQuerySettings.OrderBy = $"EQUIPMENT {sortDirection}";
                     break;
                 }
                 case 6:
                 {
-                    _inventoryQuerySettings.OrderBy = $"SUBSET_ID_L {sD}";
+                    _inventoryQuerySettings.OrderBy = $"SUBSET_ID_L {sortDirection}";
                     break;
                 }
                 case 7:
                 {
-                    _inventoryQuerySettings.OrderBy = $"USER_STR_DESCRIPT {sD}";
+                    _inventoryQuerySettings.OrderBy = $"USER_STR_DESCRIPT {sortDirection}";
                     break;
                 }
                 case 8:
                 {
-                    _inventoryQuerySettings.OrderBy = $"LOCK_DESCRIPT {sD}";
+                    _inventoryQuerySettings.OrderBy = $"LOCK_DESCRIPT {sortDirection}";
                     break;
                 }
                 case 9:
                 {
-                    _inventoryQuerySettings.OrderBy = $"CREATED {sD}";
+                    _inventoryQuerySettings.OrderBy = $"CREATED {sortDirection}";
                     break;
                 }
                 case 10:
                 {
-                    _inventoryQuerySettings.OrderBy = $"UPDATED {sD}";
+                    _inventoryQuerySettings.OrderBy = $"UPDATED {sortDirection}";
                     break;
                 }
             }
