@@ -401,36 +401,36 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage
             {
                 // Init runs before refresh on every view, so a refresh always acts on an
                 // initialized view.
-                case OrderListPage _page:
-                    await ((_page.DataContext) as OrderListPageViewModel).InitializeAsync();
+                case OrderListPage page:
+                    await (page.DataContext as OrderListPageViewModel).InitializeAsync();
                     
                     if (refreshContext)
-                        await ((_page.DataContext) as OrderListPageViewModel).ReloadPageAsync(true);
+                        await (page.DataContext as OrderListPageViewModel).ReloadPageAsync(true);
                     
                     break;
 
-                case OrderDetailsPage _page:
-                    await ((_page.DataContext) as OrderDetailsPageViewModel).InitDataAsync(_orderName);
+                case OrderDetailsPage page:
+                    await (page.DataContext as OrderDetailsPageViewModel).InitDataAsync(_orderName);
 
                     if (refreshContext)
-                        await ((_page.DataContext) as OrderDetailsPageViewModel).RefreshDataAsync();
+                        await (page.DataContext as OrderDetailsPageViewModel).RefreshDataAsync();
                     
                     break;
 
-                case OrderOperationsPage _page:
+                case OrderOperationsPage page:
               
-                    await ((_page.DataContext) as OrderOperationsPageViewModel).InitDataAsync(_orderName);
+                    await (page.DataContext as OrderOperationsPageViewModel).InitDataAsync(_orderName);
 
                     if (refreshContext)
-                        await ((_page.DataContext) as OrderOperationsPageViewModel).RefreshDataAsync();
+                        await (page.DataContext as OrderOperationsPageViewModel).RefreshDataAsync();
                     
                     break;
 
-                case OrderInventoryPage _page:
-                    await ((_page.DataContext) as OrderInventoryPageViewModel).InitDataAsync(_orderName);
+                case OrderInventoryPage page:
+                    await (page.DataContext as OrderInventoryPageViewModel).InitDataAsync(_orderName);
 
                     if (refreshContext)
-                        await ((_page.DataContext) as OrderInventoryPageViewModel).RefreshDataAsync();
+                        await (page.DataContext as OrderInventoryPageViewModel).RefreshDataAsync();
 
                     break;
 

@@ -111,7 +111,7 @@ namespace AnalyseToolWpf.Pages.SettingsPage
         /// </summary>
         public CodeSchema ToCodeSchema()
         {
-            CodeSchema schema = new CodeSchema
+            return new CodeSchema
             {
                 Name = Name,
                 Pattern = Pattern,
@@ -120,7 +120,6 @@ namespace AnalyseToolWpf.Pages.SettingsPage
                 IsEnabled = IsActive,
                 Priority = Priority
             };
-            return schema;
         }
 
         #endregion

@@ -75,7 +75,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                 // change notifications from that thread.
                 await Task.Run(async () =>
                 {
-                    LogManager.For("App").Info("Session", $"Get Versions...");
+                    LogManager.For("App").Info("Session", "Get Versions...");
                     
                     await Task.Delay(200);
                     var vers = await SessionHelper.GetSession.GetVersionsAsync();
@@ -177,7 +177,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                         // even when the connection answers at once.
                         await Task.Delay(500);
                     
-                        OracleConnection? con = await global::AnalyseToolQueryExtension.MesDataBaseClient.GetConnection();
+                        OracleConnection? con = await AnalyseToolQueryExtension.MesDataBaseClient.GetConnection();
 
                         // A null connection is shown as a failure with a red close icon, and so is a
                         // thrown exception, which is logged as well.
@@ -217,7 +217,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                         
                         await Task.Delay(500);
 
-                        SqlConnection? con = await global::AnalyseToolQueryExtension.ProductAnalyseDataBaseClient.GetConnection();
+                        SqlConnection? con = await AnalyseToolQueryExtension.ProductAnalyseDataBaseClient.GetConnection();
 
                         if (con != null)
                         {
@@ -306,16 +306,16 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
         CheckConnection.Execute("APP");
         
         // Saved schemas are read once here from the "CodeShemaCollection" key under "Application".
-        // A missing key or section leaves tmp null, and the list then starts empty rather than
-        // null.
-        var tmp = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>()?
+        // A missing key or section leaves savedSchemas null, and the list then starts empty rather
+        // than null.
+        var savedSchemas = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>()?
             .Select(x => new CodeSchemaItemViewModel(x)).ToList();
       
-        tmp ??= [];
+        savedSchemas ??= [];
         
         // Schemas must keep the same order as the stored list, because EditSchema replaces entries
         // by position in both.
-        Schemas = new ObservableCollection<CodeSchemaItemViewModel>(tmp);
+        Schemas = new ObservableCollection<CodeSchemaItemViewModel>(savedSchemas);
         
         AddSchema = new RelayCommand( _ =>
         {
@@ -324,10 +324,10 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
                 Schemas.Add(res);
                 // The new schema is added to the end of both lists, which keeps their positions
                 // aligned.
-                var tt = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
-                tt.Add(res.ToCodeSchema());
+                var storedSchemas = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
+                storedSchemas.Add(res.ToCodeSchema());
                 
-                Settings.SetPath("Application.CodeShemaCollection", tt);
+                Settings.SetPath("Application.CodeShemaCollection", storedSchemas);
                 
                 OnPropertyChanged(nameof(Schemas));
                 
@@ -358,13 +358,13 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
             // untouched.
             if (msgBox.ShowDialog() != true) return;
             
-            var tt = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
+            var storedSchemas = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
             // Only the first stored entry with the same Name and Pattern is removed. Exact
             // duplicates stay in storage except for that one, while Schemas drops the given item
             // instance.
-            tt.Remove(tt.Find(x => x.Name == csi.Name && x.Pattern == csi.Pattern));
+            storedSchemas.Remove(storedSchemas.Find(x => x.Name == csi.Name && x.Pattern == csi.Pattern));
             
-            Settings.SetPath("Application.CodeShemaCollection", tt);
+            Settings.SetPath("Application.CodeShemaCollection", storedSchemas);
             
             Schemas.Remove(csi);
             
@@ -384,9 +384,9 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
             {
                 // The stored list is read again on every save, so anything written by other
                 // settings changes since the page opened is kept.
-                var tt = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
-                tt[idx] = res.ToCodeSchema();
-                Settings.SetPath("Application.CodeShemaCollection", tt);
+                var storedSchemas = Settings.Get["Application"]?["CodeShemaCollection"]?.ToObject<List<CodeSchema>>() ?? [];
+                storedSchemas[idx] = res.ToCodeSchema();
+                Settings.SetPath("Application.CodeShemaCollection", storedSchemas);
                 
                 Schemas[idx] = res;
                 
@@ -415,7 +415,7 @@ public sealed class SettingsPageViewModel : DataObjects.ViewModelBase
             {
                 await Task.Run(async () =>
                 {
-                    LogManager.For("App").Info("Session", $"Get Versions...");
+                    LogManager.For("App").Info("Session", "Get Versions...");
                     
                     await Task.Delay(200);
                     var vers = await SessionHelper.GetSession.GetVersionsAsync();

@@ -144,7 +144,7 @@ namespace AnalyseToolWpf.Pages.SettingsPage
             Version = Version.Parse(versionInfo.Version);
             // An unparsable date becomes null instead of failing the row.
             ReleasedDate = DateTime.TryParse(versionInfo.ReleasedDate, out DateTime releasedDate)
-                ? (DateTime?)releasedDate
+                ? releasedDate
                 : null;
             VersionName = versionInfo.Name;
             // The server flags are integers. Only 1 means true and any other value means false.
@@ -210,11 +210,11 @@ namespace AnalyseToolWpf.Pages.SettingsPage
                 // Closing the dialog any way other than Yes leaves getConfirm false, and nothing
                 // is downloaded.
                 if (!getConfirm) return;
-                var handler = new UpdateWindow(VersionId);
+                var window = new UpdateWindow(VersionId);
                 // The main window stays hidden while the modal UpdateWindow runs. It is shown
                 // again only after that window closes.
                 ApplicationHelper.HideMainWindow();
-                handler.ShowDialog();
+                window.ShowDialog();
                 ApplicationHelper.ShowMainWindow();
             }, delegate { return IsCurrentVersion == false && HasDwFile; });
             // Enabled only when the version has release notes. The popup stretches to fill the

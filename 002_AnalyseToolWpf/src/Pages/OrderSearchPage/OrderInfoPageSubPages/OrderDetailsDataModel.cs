@@ -87,7 +87,7 @@ public class OrderDetailsDataModel
 		InProcessQty = (orderInfo.QtyStarted + orderInfo.QtyReceived - orderInfo.QtyRemoved - orderInfo.QtyYieldTotal - orderInfo.QtyLoss) ?? 0;
 		PassQty = orderInfo.QtyYieldTotal ?? 0;
 		// Fail count comes from the steps, not the order; a step with null QtyFail adds 0.
-		FailQty = steps.Sum(pcs => pcs.QtyFail ?? 0);
+		FailQty = steps.Sum(step => step.QtyFail ?? 0);
 		ScrapQty = orderInfo.QtyLoss ?? 0;
 		AddedQty = (orderInfo.QtyReceived - orderInfo.QtyRemoved) ?? 0;
 		// Example: 100 + 5 - 2 + yield 10 - yield total 80 = 33.

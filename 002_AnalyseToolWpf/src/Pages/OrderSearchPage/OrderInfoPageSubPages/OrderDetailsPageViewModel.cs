@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AnalyseToolLogger = AnalyseToolWpf.Logging.LogManager;
 
 namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 {
@@ -115,11 +114,11 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 						MinWidth = 600.0,
 						Content = new DataGridExportPopUp("ORDER_INFO_INTEGRATIONS", dataGrid, new ExportColumnOption[]
 						{
-							new ExportColumnOption(0, Loc.Tr("Pages.OrderSearch.Info.IntegrationsGrid.Sequence", "Sorrend", null), (Type)null, true)
+							new ExportColumnOption(0, Loc.Tr("Pages.OrderSearch.Info.IntegrationsGrid.Sequence", "Sorrend"), null, true)
 						})
 					});
 				}
-			}, null);
+			});
 		}
 
 		/// <summary>
@@ -143,9 +142,9 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 					Model = null;
 					Integrations = null;
 					IntegrationGridFilterSet.ClearAllFilters(true);
-					OrderInfo orderInfo = await new Query(default(CancellationToken)).GetOrderInfo(order);
-					ArrayResult<OrderStep> steps = await new Query(default(CancellationToken)).GetOrderOperationFlow(order);
-					ArrayResult<OrderIntegration> integrations = await new Query(default(CancellationToken)).GetOrderAllIntegrations(order);
+					OrderInfo orderInfo = await new Query().GetOrderInfo(order);
+					ArrayResult<OrderStep> steps = await new Query().GetOrderOperationFlow(order);
+					ArrayResult<OrderIntegration> integrations = await new Query().GetOrderAllIntegrations(order);
 					InitData(orderInfo, steps?.Values?.ToList(), integrations?.Values?.ToList());
 					// After a new order loads, the list must show all integrations: if type 0 is
 					// already selected the setter would return early, so reload directly; otherwise
@@ -169,7 +168,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 			}
 			catch (Exception ex)
 			{
-				AnalyseToolLogger.For("App").Error("OrderDetails", ex.Message, null);
+				LogManager.For("App").Error("OrderDetails", ex.Message);
 			}
 			finally
 			{
@@ -206,7 +205,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 				{
 				case 0:
 				{
-					ArrayResult<OrderIntegration> allIntegrations = await new Query(default(CancellationToken)).GetOrderAllIntegrations(Model.Order);
+					ArrayResult<OrderIntegration> allIntegrations = await new Query().GetOrderAllIntegrations(Model.Order);
 					// A null result or null Values leaves Integrations null rather than an empty
 					// list.
 					Integrations = allIntegrations?.Values?.ToList().Select((OrderIntegration integration) => new OrderIntegrationViewModel(integration)).ToList();
@@ -216,7 +215,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 				{
 					// Type 1 queries by the order's material rather than the order number, listing
 					// integrations from the bill of materials.
-					ArrayResult<OrderIntegration> bomIntegrations = await new Query(default(CancellationToken)).GetOrderBomIntegrations(Model.Material);
+					ArrayResult<OrderIntegration> bomIntegrations = await new Query().GetOrderBomIntegrations(Model.Material);
 					Integrations = bomIntegrations?.Values?.ToList().Select((OrderIntegration integration) => new OrderIntegrationViewModel(integration)).ToList();
 					break;
 				}
@@ -224,7 +223,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 			}
 			catch (Exception ex)
 			{
-				AnalyseToolLogger.For("App").Error("OrderDetails", ex.Message, null);
+				LogManager.For("App").Error("OrderDetails", ex.Message);
 			}
 			finally
 			{

@@ -365,8 +365,7 @@ public class OrderInventoryPageViewModel : ViewModelBase
             _queryBase = new Query(_cts.Token);
         
             // Waits briefly so the cancelled call can unwind first. A newer reload started in the
-            // meantime runs in this one's place. The bar is set again as before; a cancelled call
-            // no longer hides it.
+            // meantime runs in this one's place. The bar is then shown again for this reload.
             var cts = _cts;
             await Task.Delay(100);
             if (cts.IsCancellationRequested) return;

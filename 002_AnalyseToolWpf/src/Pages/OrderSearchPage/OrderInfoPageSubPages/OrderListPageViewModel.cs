@@ -127,7 +127,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
             CurrentQty = (orderInfo.QtyTotal ?? 0) + (orderInfo.QtyReceived ?? 0) - (orderInfo.QtyRemoved ?? 0);
             // The guard keeps a zero or negative quantity out of the divisor. Example: CurrentQty
             // 200, loss 10 gives 95.0; a loss above CurrentQty gives a negative value.
-            Fpy = CurrentQty <= 0 ? 0.0 : ((CurrentQty - (orderInfo.QtyLoss ?? 0)) / (double)CurrentQty) * 100.0; ;
+            Fpy = CurrentQty <= 0 ? 0.0 : ((CurrentQty - (orderInfo.QtyLoss ?? 0)) / (double)CurrentQty) * 100.0;
 
             Created = orderInfo.Created?.ToString("yyyy.MM.dd HH:mm:ss");
             Updated = orderInfo.Updated?.ToString("yyyy.MM.dd HH:mm:ss");
@@ -193,13 +193,13 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
         /// </summary>
         public int TotalPages => (int)Math.Ceiling((double)Page.TotalRows / Page.PageSize);
 
-        public bool PageSelectorEnabled { get => _pageNumEnabled; set { _pageNumEnabled = value; OnPropertyChanged("PageSelectorEnabled"); } }
+        public bool PageSelectorEnabled { get => _pageSelectorEnabled; set { _pageSelectorEnabled = value; OnPropertyChanged("PageSelectorEnabled"); } }
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private bool _pageNumEnabled = true;
+        private bool _pageSelectorEnabled = true;
 
         public int SelectedLocator { get => _selectedLocator; set { _selectedLocator = value; OnPropertyChanged("SelectedLocator"); } }
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private int _selectedLocator = 1;
+        private int _selectedLocator = (int)QueryLocator.Online;
 
 
 
@@ -238,7 +238,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 
         public OrderListPageViewModel()
         {
-            // --- WIRE THE REMOTE FILTER SET ---
+            // Grid columns of the remote filter set
             RowsFilterSet.RegisterText("JOB", "JOB");
             RowsFilterSet.RegisterText("JOB_TYPE", "JOB_TYPE");
             RowsFilterSet.RegisterText("ORDER_NUMBER", "ORDER_NUMBER");
@@ -255,7 +255,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
 
             RowsFilterSet.QueryErrorHandler = (ex) =>
             {
-                LogManager.For("App").Error("QueryFilterSet", $"Filter set exception", ex);
+                LogManager.For("App").Error("QueryFilterSet", "Filter set exception", ex);
             };
 
             // Stores the grid's filters and sort order, then reloads from page 1, as the result set
@@ -289,7 +289,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                     new PopUps.ExportColumnOption(0, Loc.Tr("Pages.OrderSearch.List.SearchOrdersGrid.Status", "Státusz"), null, true),
                 };
 
-                var wc = new PopUps.DataGridExportPopUp("ORDER_SRC_LIST", dataGrid, columns);
+                var exportPopUp = new PopUps.DataGridExportPopUp("ORDER_SRC_LIST", dataGrid, columns);
                 PopUpHelper.ShowPopUp(new InternalPopUpArgs
                 {
                     VerticalContentAlignment = VerticalAlignment.Stretch,
@@ -299,7 +299,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                     ExternalWindowWidth = 900.0,
                     MinHeight = 600.0,
                     MinWidth = 600.0,
-                    Content = wc
+                    Content = exportPopUp
                 });
             });
 
@@ -396,7 +396,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
             List<QueryFilter> filters = new(Filters);
             if (SearchBarFilterEnabled)
             {
-                filters.Add((QueryFilter)_searchBarFilter!);
+                filters.Add(_searchBarFilter!);
             }
 
             var pageModel = new AnalyseToolQueryExtension.Objects.QueryPage
@@ -430,7 +430,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                 if (cts.IsCancellationRequested)
                     return;
                 
-                // Set again as before; a cancelled earlier reload no longer clears it.
+                // Shown again for this reload after the wait.
                 LoadingBar = true;
             }
 

@@ -50,17 +50,17 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
             if (CurrentModel == null) return; // 如果没有模型，则返回
 
             // Create the graph to visualize
-            var testGraph = new BidirectionalGraph<DataVertex, DataEdge>();
+            var graph = new BidirectionalGraph<DataVertex, DataEdge>();
            
             // Vertices are added before edges because each edge's endpoints must already be in the
             // graph.
-            testGraph.AddVertexRange(CurrentModel.DataVertices); // 添加顶点到图中
-            testGraph.AddEdgeRange(CurrentModel.DataEdges); // 添加边到图中
+            graph.AddVertexRange(CurrentModel.DataVertices); // 添加顶点到图中
+            graph.AddEdgeRange(CurrentModel.DataEdges); // 添加边到图中
             // Create the visualization logic
             GXLogicCore <DataVertex, DataEdge, BidirectionalGraph<DataVertex, DataEdge>> logicCore = 
                 new GXLogicCore<DataVertex, DataEdge, BidirectionalGraph<DataVertex, DataEdge>>()
             {
-                Graph = testGraph,
+                Graph = graph,
                 // Set the default layout algorithm parameters. For example, use Tree layout
                 DefaultLayoutAlgorithm = LayoutAlgorithmTypeEnum.Tree,
                 DefaultLayoutAlgorithmParams = new SimpleTreeLayoutParameters
@@ -177,10 +177,10 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.OrderInfoPageSubPages
                             dv.LineIcon = dv.AutoLineIcon();
                             DataVertices.Add(dv);
                         }
-                        // YieldAndFail and zero flow types get no edge. Each flow links to the first
+                        // YieldAndFail and None flow types get no edge. Each flow links to the first
                         // vertex whose StepIndex equals NextStep, so NextStep 3 joins the vertex with
                         // StepIndex 3. Yield is green, Fail is red, and any other type is yellow.
-                        foreach (DataEdge de in DataVertices.SelectMany(vertex => vertex.StepBase.Flow.OrderByDescending(x => x.NextStep).Where(flow => flow.FlowType != OrderStepFlowType.YieldAndFail && flow.FlowType != 0).Select(flow => new DataEdge(vertex, DataVertices.Find(x => x.StepIndex == flow.NextStep), 1) { Brush = flow.FlowType == OrderStepFlowType.Yield ? Brushes.LimeGreen : flow.FlowType == OrderStepFlowType.Fail ? Brushes.Red : Brushes.Yellow })))
+                        foreach (DataEdge de in DataVertices.SelectMany(vertex => vertex.StepBase.Flow.OrderByDescending(x => x.NextStep).Where(flow => flow.FlowType != OrderStepFlowType.YieldAndFail && flow.FlowType != OrderStepFlowType.None).Select(flow => new DataEdge(vertex, DataVertices.Find(x => x.StepIndex == flow.NextStep), 1) { Brush = flow.FlowType == OrderStepFlowType.Yield ? Brushes.LimeGreen : flow.FlowType == OrderStepFlowType.Fail ? Brushes.Red : Brushes.Yellow })))
                         {
                             DataEdges.Add(de);
 

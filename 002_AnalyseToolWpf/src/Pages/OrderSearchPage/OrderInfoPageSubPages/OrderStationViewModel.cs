@@ -25,7 +25,7 @@ public class OrderStationViewModel
 	/// <summary>
 	/// Optional steps get a yellow row header; all others stay transparent.
 	/// </summary>
-	public Brush RowHeaderBrush => this.IsVirtual == true ? StatusColorHelper.YellowStatus : Brushes.Transparent;
+	public Brush RowHeaderBrush => this.IsVirtual ? StatusColorHelper.YellowStatus : Brushes.Transparent;
 
 	public OrderStationViewModel(OrderStep step)
 	{

@@ -218,8 +218,7 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.PopUp
                         await PreviewSearchAsync();
                         break;
                     case nameof(SelectedItem):
-                        var src = SelectedItem;
-                        if (src is OrderSearchPreviewInfoViewModel model)
+                        if (SelectedItem is OrderSearchPreviewInfoViewModel model)
                         {
                             InvokePreviewSelect(model);
                         }
@@ -311,10 +310,10 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.PopUp
                 PageIndex = 1
             };
 
-            (int count, ArrayResult<OrderInfo>? res) src = default;
+            (int count, ArrayResult<OrderInfo>? res) result = default;
             try
             {
-                src = await _queryBase.GetOrderInfoPageAsync(filters, page, order, GetLocator());
+                result = await _queryBase.GetOrderInfoPageAsync(filters, page, order, GetLocator());
             }
             catch (OperationCanceledException)
             {
@@ -328,8 +327,8 @@ namespace AnalyseToolWpf.Pages.OrderSearchPage.PopUp
             }
             // A newer preview started while this query ran, so its rows are stale.
             if (token.IsCancellationRequested) return;
-            // A missing Item2 or Values gives null here, which is handled like an empty result.
-            var preview = src.Item2?.Values?.Select(x => new OrderSearchPreviewInfoViewModel(x)).ToList();
+            // A missing res or Values gives null here, which is handled like an empty result.
+            var preview = result.res?.Values?.Select(x => new OrderSearchPreviewInfoViewModel(x)).ToList();
             // An empty result only collapses the popup. PreviewOrders keeps the previous rows, so
             // they reappear unchanged if visibility is later set back.
             if (preview != null && preview.Count > 0)

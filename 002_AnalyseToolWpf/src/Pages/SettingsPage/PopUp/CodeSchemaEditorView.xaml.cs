@@ -63,9 +63,7 @@ namespace AnalyseToolWpf.Pages.SettingsPage.PopUp
             // edits.
             TestCommand = new RelayCommand(testText =>
             {
-                var getResult = CodeSchemaParser.Parse(testText as string, [SchemaItem.ToCodeSchema()]);
-
-                Result = getResult;
+                Result = CodeSchemaParser.Parse(testText as string, [SchemaItem.ToCodeSchema()]);
             });
         }
 
